@@ -1,0 +1,10 @@
+using Assets.Scripts.Infra;
+using UnityEngine;
+
+namespace Assets.Scripts.Tests
+{
+
+    public class SpinResultTest : MonoBehaviour
+    {
+    }
+}
