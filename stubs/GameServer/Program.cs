@@ -1,9 +1,25 @@
-// The game server stand-in (issue "Game server stand-in in stubs/GameServer" fills it in).
-public static class Program
+// The game server stand-in: the console start. `--port N` (default 9080) on 127.0.0.1, until killed.
+using System;
+
+namespace GameServer
 {
-    public static int Main(string[] args)
+    public static class Program
     {
-        System.Console.Error.WriteLine("The game server stand-in is not written yet.");
-        return 1;
+        public static int Main(string[] args)
+        {
+            int port = 9080;
+            int index = Array.IndexOf(args, "--port");
+            if (index >= 0 && (index + 1 >= args.Length || !int.TryParse(args[index + 1], out port)))
+            {
+                Console.Error.WriteLine("usage: GameServer [--port N]");
+                return 2;
+            }
+
+            var server = new GameServerStandIn();
+            server.Start(port);
+            Console.WriteLine("Game server stand-in listening on http://127.0.0.1:" + server.Port + "/VegasSlots/");
+            server.WaitForShutdown();
+            return 0;
+        }
     }
 }

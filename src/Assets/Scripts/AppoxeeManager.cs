@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Facebook.MiniJSON;
 using RSG;
-using Assets.Scripts.Util;
 
 namespace Assets.Scripts
 {

@@ -13,12 +13,14 @@ namespace Assets.Scripts
     {
         public CandidateWinningLine(int winningLineIndex, List<string> lineSymbols)
         {
-            this.WinningLineIndex = winningLineIndex;
+            this.LineIndex = winningLineIndex;
             this.LineSymbols = lineSymbols;
 
         }
 
-        public int WinningLineIndex { get; private set; }
+        public int LineIndex { get; private set; }
+
+        public IList<int> LineIndices;
 
         public long LineWinAmount;
 
@@ -32,7 +34,7 @@ namespace Assets.Scripts
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[CandidateWinningLine]");
-            sb.AppendLine("WinningLineIndex: " + this.WinningLineIndex);
+            sb.AppendLine("LineIndex: " + this.LineIndex);
 
             // With no symbol list, the dump shows only the index, win amount and win flag.
             if (!this.LineSymbols.IsNullOrEmpty())

@@ -3,13 +3,12 @@ using Assets.Scripts.Common.Tools;
 using Assets.Scripts.Managers;
 using ProtocolBuffers.Data;
 using System;
-using TMS.Common.Adapters;
-using TMS.Common.EventArguments;
+using BRIRENEX.Common.EventArguments;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using TMS.Common.Helpers;
+using BRIRENEX.Common.Helpers;
 
 namespace Assets.Scripts
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using BRIRENEX.Common.Serialization.Json;
+using cyreno.Unity.Infrastructure.Serialization.Json;
 
 namespace Assets.Scripts
 {

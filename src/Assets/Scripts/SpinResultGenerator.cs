@@ -4,7 +4,6 @@ using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
 using ProtocolBuffers.Data;
-using ProtocolBuffers.Messages;
 using UnityEngine;
 
 namespace Assets.Scripts

@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Managers;
-using Assets.Scripts.Popups;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

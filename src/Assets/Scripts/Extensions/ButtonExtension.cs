@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Enums;
 
 namespace Assets.Scripts.Extensions
 {

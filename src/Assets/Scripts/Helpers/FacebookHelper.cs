@@ -115,7 +115,7 @@ namespace Assets.Scripts.Helpers
                 },
                     () =>
                     {
-                        DialogsData paylod = new CommonMessageDialogPayload(DialogPriority.High, "Connection Error");
+                        BaseOpenDialogPayload paylod = new CommonMessageDialogPayload(DialogPriority.High, "Connection Error");
                         DialogManager.Instance.ShowNewDialog(paylod);
                         // With no connection the callback gets null instead of a login result, so
                         // callers must accept null.
@@ -321,7 +321,7 @@ namespace Assets.Scripts.Helpers
             {
                 LogMessage.Log("FB login error response:\n" + result.Error, LogMessage.LogType.Error);
                 this.OnLoginFailed();
-                DialogsData paylod = new CommonMessageDialogPayload(DialogPriority.High, "Could not connect to Facebook");
+                BaseOpenDialogPayload paylod = new CommonMessageDialogPayload(DialogPriority.High, "Could not connect to Facebook");
                 DialogManager.Instance.ShowNewDialog(paylod);
             }
             else if (!FB.IsLoggedIn)

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using BRIRENEX.Common.Serialization.Json;
+using cyreno.Unity.Infrastructure.Serialization.Json;
 
 namespace Assets.Scripts.JsonDataObjects {
     public class LiveJackpotData {

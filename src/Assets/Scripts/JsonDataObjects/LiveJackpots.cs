@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using BRIRENEX.Common.Serialization.Json;
+using cyreno.Unity.Infrastructure.Serialization.Json;
 
 namespace Assets.Scripts.JsonDataObjects
 {

@@ -1,7 +1,7 @@
 using ProtocolBuffers.Data;
 using System;
 using System.Text;
-using BRIRENEX.Common.Serialization.Json;
+using cyreno.Unity.Infrastructure.Serialization.Json;
 using UnityEngine;
 
 namespace Assets.Scripts.JsonDataObjects

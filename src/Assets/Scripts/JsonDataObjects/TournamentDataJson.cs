@@ -2,7 +2,7 @@ using ProtocolBuffers.Data;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BRIRENEX.Common.Serialization.Json;
+using cyreno.Unity.Infrastructure.Serialization.Json;
 
 namespace Assets.Scripts.JsonDataObjects
 {

@@ -158,12 +158,12 @@ namespace Assets.Scripts.Managers
     private void OnButtonPress()
     {
       GameManager.Instance.Sound.PlaySound(SoundManager.SoundType.BetChange);
-      GenericSingleton<Analytics.AnalyticsManager>.Instance.SendEvent("ChangedBet");
+      GenericSingleton<Analytics.AnalyticsManager>.Instance.SendEvent("ChangedBet", 1f);
     }
     private void OnMaxBet()
     {
       GameManager.Instance.Sound.PlaySound(SoundManager.SoundType.BetChange);
-      GenericSingleton<Analytics.AnalyticsManager>.Instance.SendEvent("ChangedBetMax");
+      GenericSingleton<Analytics.AnalyticsManager>.Instance.SendEvent("ChangedBetMax", 1f);
     }
   }
 }

@@ -5,7 +5,6 @@ using Assets.Dialogs.Base.Scripts;
 using Assets.Dialogs.CommonMessageDialog.Scripts;
 using Assets.Dialogs.PurchaseConfirmationDialog.Scripts;
 using Assets.Infrastructure.cyreno.Unity.Infrastructure.Purchasing.DataObjects;
-using Assets.Infrastructure.cyreno.Unity.Infrastructure.Serialization.Json;
 using cyreno.Unity.Infrastructure.Purchasing;
 using cyreno.Unity.Infrastructure.Purchasing.Exceptions;
 using cyreno.Unity.Infrastructure.Serialization.Json;
@@ -45,6 +44,7 @@ namespace Assets.Scripts.Managers
 
     public void Initialize(Action onInitializeAction, List<InAppProduct> specialPackages)
     {
+      _specialPackages = specialPackages;
       if (_billingInterface == null || !_billingInterface.IsSuccessfullyInitialized)
       {
         var response = PromisedBilling.Create(OnPurchaseProduct);

@@ -197,7 +197,7 @@ namespace Assets.Scripts.Managers
 			if (PlayerPrefs.HasKey("Jackpots"))
 			{
 				var savedString = PlayerPrefs.GetString("Jackpots");
-				Jackpots = BRIRENEX.Common.Serialization.Json.JsonMapper.Default.ToObject<LiveJackpots>(savedString);
+				Jackpots = cyreno.Unity.Infrastructure.Serialization.Json.JsonMapper.Default.ToObject<LiveJackpots>(savedString);
 
 				foreach (LiveJackpotData jackpot in Jackpots.Jackpots)
 				{
@@ -267,7 +267,7 @@ namespace Assets.Scripts.Managers
 
 		public void Save()
 		{
-			var jsonData = BRIRENEX.Common.Serialization.Json.JsonMapper.Default.ToJson(Jackpots);
+			var jsonData = cyreno.Unity.Infrastructure.Serialization.Json.JsonMapper.Default.ToJson(Jackpots);
 			PlayerPrefs.SetString("Jackpots", jsonData);
 		}
 

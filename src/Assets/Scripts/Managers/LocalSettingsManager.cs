@@ -30,13 +30,13 @@ namespace Assets.Scripts.Managers
 						UserCurrentSavedBet = 0,
 					};
 
-					var jsonData = BRIRENEX.Common.Serialization.Json.JsonMapper.Default.ToJson(_localData);
+					var jsonData = cyreno.Unity.Infrastructure.Serialization.Json.JsonMapper.Default.ToJson(_localData);
 					PlayerPrefs.SetString("AppLocalData", jsonData);
 				}
 				else
 				{
 					var jsonData = PlayerPrefs.GetString("AppLocalData");
-					_localData = BRIRENEX.Common.Serialization.Json.JsonMapper.Default.ToObject<AppLocalData>(jsonData);
+					_localData = cyreno.Unity.Infrastructure.Serialization.Json.JsonMapper.Default.ToObject<AppLocalData>(jsonData);
 				}
 				return _localData;
 			}
@@ -46,7 +46,7 @@ namespace Assets.Scripts.Managers
 		{
 			// Writes the object from the last LocalData read, so LocalData must have been read at
 			// least once.
-			var jsonData = BRIRENEX.Common.Serialization.Json.JsonMapper.Default.ToJson(_localData);
+			var jsonData = cyreno.Unity.Infrastructure.Serialization.Json.JsonMapper.Default.ToJson(_localData);
 			PlayerPrefs.SetString("AppLocalData", jsonData);
 		}
 	}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Assets.Scripts.Events;
 using Assets.Scripts.Infra;
 using ProtocolBuffers.Data;
-using TMS.Common.Helpers;
+using BRIRENEX.Common.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Dialogs.TripleOfferSaleDialog.Scripts;
 using Assets.Infrastructure.cyreno.Unity.Infrastructure.Purchasing.DataObjects;
-using Assets.Scripts.Commands;
 using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Network;

@@ -120,7 +120,7 @@ namespace Assets.Scripts.Managers
             _soundsDictionary[soundType].Play();
         }
 
-        public SoundType PlaySound(SoundType[] soundTypes)
+        public SoundType PlaySound(params SoundType[] soundTypes)
         {
             if (!IsSoundOn)
             {

@@ -4,11 +4,9 @@ using System.Linq;
 using Assets.Dialogs.SpecialOfferDialog.Scripts;
 using Assets.Scripts.Analytics;
 using Assets.Scripts.Common.Dialogs;
-using Assets.Scripts.Common.Log;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Network;
-using Assets.Scripts.View;
 using Assets.Infrastructure.cyreno.Unity.Infrastructure.Purchasing.DataObjects;
 using ProtocolBuffers.Data;
 

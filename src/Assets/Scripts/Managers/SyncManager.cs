@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Common.Log;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Network;
 using ProtocolBuffers.Data;
 using RSG;
-using TMS.Common.Tasks.Timeout;
+using BRIRENEX.Common.Tasks.Timeout;
 using UnityEngine;
 
 namespace Assets.Scripts.Managers

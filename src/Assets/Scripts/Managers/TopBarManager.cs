@@ -8,7 +8,6 @@ using Assets.Dialogs.SpecialOfferDialog.Scripts;
 using Assets.Dialogs.TripleOfferSaleDialog.Scripts;
 using Assets.Scripts.Analytics;
 using Assets.Scripts.Common.Dialogs;
-using Assets.Scripts.Common.Log;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using UnityEngine;

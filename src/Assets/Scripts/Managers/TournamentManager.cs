@@ -8,7 +8,6 @@ using Assets.Scripts.Events;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.MessengerPayloads;
-using Assets.Scripts.PluginImplementations;
 
 using BRIRENEX.Common.Core;
 using BRIRENEX.Common.Messaging;

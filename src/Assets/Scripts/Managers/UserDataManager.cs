@@ -415,7 +415,7 @@ namespace Assets.Scripts.Managers
         {
             string json =  PlayerPrefs.GetString(dataKey);
             JsonFormatReader jsonFormatReader = JsonFormatReader.CreateInstance(json);
-            User.Builder result = User.CreateBuilder();
+            User.Builder result = ProtocolBuffers.Data.User.CreateBuilder();
 
             jsonFormatReader.Merge(result);
 
@@ -437,7 +437,7 @@ namespace Assets.Scripts.Managers
 
         private User.Builder GetDefaultUserData()
         {
-            User.Builder defaultUserData = User.DefaultInstance.ToBuilder();
+            User.Builder defaultUserData = ProtocolBuffers.Data.User.DefaultInstance.ToBuilder();
 
             defaultUserData.Credits = 0;
             defaultUserData.Xp = 0;

@@ -6,7 +6,6 @@ using Google.ProtocolBuffers;
 using RSG;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Infra;
-using Assets.Scripts.Inventory;
 
 namespace Assets.Scripts.Network
 {

@@ -7,7 +7,6 @@ using RSG;
 using UnityEngine;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Infra;
-using Assets.Scripts.Inventory;
 using Assets.Scripts.Helpers;
 
 namespace Assets.Scripts.Network

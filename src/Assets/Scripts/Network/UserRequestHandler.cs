@@ -6,7 +6,7 @@ using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
 using ProtocolBuffers.Data;
-using ProtocolBuffers.Data.Enums.Types;
+using static ProtocolBuffers.Data.Enums.Types;
 
 namespace Assets.Scripts.Network
 {

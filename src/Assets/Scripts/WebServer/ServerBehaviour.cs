@@ -30,7 +30,7 @@ namespace Assets.Scripts.WebServer
                     Destroy(gameObject);
                 }
 
-                var ip = Network.player.ipAddress;
+                var ip = UnityEngine.Network.player.ipAddress;
                 var webPage = string.Format("http://{0}:{1}/", ip, Port);
 
                 _listener = new HttpListener();

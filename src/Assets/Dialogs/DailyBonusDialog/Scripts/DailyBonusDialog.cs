@@ -69,7 +69,7 @@ namespace Assets.Dialogs.DailyBonusDialog.Scripts
 
             // The user is saved locally before the sync, which is told not to save again.
             UserDataManager.Instance.Save(false);
-            SyncManager.Instance.Sync(ProtocolBuffers.Data.UserMessage.Types.Reason.DAILYBONUS, newMoneyAmount: null, save: false);
+            SyncManager.Instance.Sync(ProtocolBuffers.Data.UserMessage.Types.Reason.DAILYBONUS);
             SyncManager.Instance.StartTimer();
 
         }

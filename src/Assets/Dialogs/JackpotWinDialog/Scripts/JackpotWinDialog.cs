@@ -1,15 +1,11 @@
 using System.Collections;
-using Assets.Plugins.UpdatedDlls;
 using Assets.Scripts;
 using Assets.Scripts.Analytics;
 using Assets.Scripts.Common.Dialogs;
-using Assets.Scripts.Common.Networking.Messaging;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
 using Assets.Scripts.MessengerPayloads;
-using Assets.Scripts.MessengerPayloads.Lottery;
-using ProtocolBuffers.Messaging;
 using BRIRENEX.Common.Core;
 using BRIRENEX.Common.Messaging;
 using UnityEngine;

@@ -9,7 +9,6 @@ using Assets.Scripts.MessengerPayloads;
 using BRIRENEX.Common.Tasks.Timeout;
 using UnityEngine;
 using UnityEngine.UI;
-using BRIRENEX.Common.Exceptions;
 using BRIRENEX.Common.Extensions;
 using BRIRENEX.Common.Core;
 using BRIRENEX.Common.Messaging;
@@ -57,7 +56,7 @@ namespace Assets.Dialogs.PurchaseDialog.Scripts
 
         protected void OnEnable()
         {
-            GenericSingleton<AnalyticsManager>.Instance.SendEvent("Show Purchase Dialog", eventValue: 1, sendToFlurry: true, sendToGA: false, data: new System.Collections.Generic.Dictionary<string, object> { { "DialogName", "regular" } });
+            GenericSingleton<AnalyticsManager>.Instance.SendEvent("Show Purchase Dialog", valueToSum: 1, sendToFB: true, sendToMixpanel: false, extraEvents: new System.Collections.Generic.Dictionary<string, object> { { "DialogName", "regular" } });
             
             // The flag is reset on every show so the follow-up offers in OnDisable depend only on
             // this showing.
@@ -228,7 +227,7 @@ namespace Assets.Dialogs.PurchaseDialog.Scripts
                 if (!_isOutOfCoins && specialOffersManager.SingleOfferData != null && !specialOffersManager.IsRedeemed())
                 {
                     GenericSingleton<AnalyticsManager>.Instance.PurchaseTriggerString = "PopupSpecialOffer";
-                    DialogManager.Instance.ShowNewDialog(new Dialogs.SpecialOfferDialog.Scripts.SpecialOfferDialogPayload(DialogPriority.High, updateTrigger: false));
+                    DialogManager.Instance.ShowNewDialog(new Dialogs.SpecialOfferDialog.Scripts.SpecialOfferDialogPayload(DialogPriority.High, isOutOfCoins: false));
                 }
                 else if (_isOutOfCoins && GenericSingleton<AnalyticsManager>.Instance.ABTestGroup == 2 && GenericSingleton<UserDataManager>.Instance.IsGuest)
                 {

@@ -107,8 +107,7 @@ namespace Assets.Dialogs.PurchaseDialog.Scripts
         {
             GenericSingleton<AnalyticsManager>.Instance.SendEvent("Purchase Requested",
                                                      _price,
-                                                     isConversion: true,
-                                                     eventData: GenericSingleton<AnalyticsManager>.Instance
+                                                     extraEvents: GenericSingleton<AnalyticsManager>.Instance
                                                                                                   .
                                                                                                   GetPurchaseEventData(GenericSingleton<BillingManager>.Instance.Currency,
                                                                                                                        GenericSingleton<BillingManager>.Instance.GetPackageById(_packageMarketId)));

@@ -10,10 +10,10 @@ using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
 using Assets.Scripts.MessengerPayloads;
 using ProtocolBuffers.Data;
-using TMS.Common.Core;
-using TMS.Common.Extensions;
-using TMS.Common.Messaging;
-using TMS.Common.Tasks.Timeout;
+using BRIRENEX.Common.Core;
+using BRIRENEX.Common.Extensions;
+using BRIRENEX.Common.Messaging;
+using BRIRENEX.Common.Tasks.Timeout;
 using UnityEngine;
 using UnityEngine.UI;
 using LogMessage = Assets.Scripts.LogMessage;
@@ -148,8 +148,8 @@ namespace Assets.Dialogs.SpecialOfferDialog.Scripts
 
                 SpecialOfferData.Builder offerData = GenericSingleton<SpecialOffersManager>.Instance.SingleOfferData;
                 GenericSingleton<AnalyticsManager>.Instance
-                                                  .SendEvent("Purchase Requested", offerData.NewPrice, isConversion: true,
-                                                             eventData: GenericSingleton<AnalyticsManager>.Instance
+                                                  .SendEvent("Purchase Requested", offerData.NewPrice,
+                                                             extraEvents: GenericSingleton<AnalyticsManager>.Instance
                                                                                                           .
                                                                                                           GetPurchaseEventData(GenericSingleton<BillingManager>.Instance.Currency,
                                                                                                                                GenericSingleton<SpecialOffersManager>.Instance
@@ -253,7 +253,7 @@ namespace Assets.Dialogs.SpecialOfferDialog.Scripts
             // Collect get the "FB_Log_In_2" login prompt.
             if (_isRejected && _isOutOfCoins && GenericSingleton<AnalyticsManager>.Instance.ABTestGroup == 2 && GenericSingleton<UserDataManager>.Instance.IsGuest)
             {
-                GenericOpenDialogPayload payload = new GenericOpenDialogPayload(DialogPriority.High, fbDialogTag: "FB_Log_In_2");
+                GenericOpenDialogPayload payload = new GenericOpenDialogPayload(DialogPriority.High, dialogName: "FB_Log_In_2");
                 DialogManager.Instance.ShowNewDialog(payload);
                 LoginFlowMananger.HandleFacebookDialogUserResponse(payload);
             }

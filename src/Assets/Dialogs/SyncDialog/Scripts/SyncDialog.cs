@@ -37,8 +37,8 @@ namespace Assets.Dialogs.SyncDialog.Scripts
             _serverResponse = _syncPayload.ServerResponse;
 
             var userManager = UserDataManager.Instance;
-            LocalLastSaveText.text = LestSave + Helpers.GetTimePassedString(userManager.User.LastUpdateTime.ConvertDateTime());
-            ServerLastSaveText.text = LestSave + Helpers.GetTimePassedString(_serverResponse.User.LastUpdateTime.ConvertDateTime());
+            LocalLastSaveText.text = LestSave + Helpers.GetTimePassedString(Helpers.ConvertDateTime(userManager.User.LastUpdateTime));
+            ServerLastSaveText.text = LestSave + Helpers.GetTimePassedString(Helpers.ConvertDateTime(_serverResponse.User.LastUpdateTime));
 
             LocalCreditsText.text = StringFormatHelper.FormatComma(userManager.User.Credits) + Credits;
             ServerCreditsText.text = StringFormatHelper.FormatComma(_serverResponse.User.Credits) + Credits;

@@ -1,0 +1,9 @@
+namespace cyreno.Unity.Infrastructure.Purchasing.Verification
+{
+    public enum VerificationError
+    {
+        ServerRespondWithError,
+        ResponseIsEmpty,
+        RetriesEnded
+    }
+}
