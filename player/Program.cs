@@ -1,9 +1,146 @@
-// The start: the player (issue "The start: the player" fills it in).
-public static class Program
+// The start: the player. `Player --prefs FILE [--server URL]` builds the main scene, runs frames at the
+// frame rate the game asks for and, between frames, the commands typed on standard input (README.md).
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
 {
-    public static int Main(string[] args)
+    public static class Program
     {
-        System.Console.Error.WriteLine("The player is not written yet.");
-        return 1;
+        public static int Main(string[] args)
+        {
+            string prefs = Option(args, "--prefs");
+            string server = Option(args, "--server") ?? "http://127.0.0.1:9080";
+            if (prefs == null)
+            {
+                Console.Error.WriteLine("usage: Player --prefs FILE [--server http://127.0.0.1:9080]");
+                return 2;
+            }
+
+            Host.PlayerPrefsPath = prefs;
+            MainScene.UseServer(server);
+            PlayerPrefs.Save();
+
+            var commands = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    commands.Add(line);
+                }
+                commands.CompleteAdding();
+            });
+            reader.IsBackground = true;
+
+            MainScene scene = MainScene.Build();
+            reader.Start();
+
+            Stopwatch clock = Stopwatch.StartNew();
+            double nextFrame = 0;
+            float waitUntil = 0f;
+            bool running = true;
+            while (running && !Host.QuitRequested)
+            {
+                float frameTime = Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : Host.DefaultFrameTime;
+                Host.RunFrame(frameTime);
+
+                string command;
+                if (Time.time >= waitUntil && commands.TryTake(out command))
+                {
+                    running = Run(scene, command.Trim(), ref waitUntil);
+                }
+                else if (commands.IsCompleted)
+                {
+                    running = false;
+                }
+
+                nextFrame = Math.Max(nextFrame + frameTime, clock.Elapsed.TotalSeconds - frameTime);
+                int sleep = (int)((nextFrame - clock.Elapsed.TotalSeconds) * 1000);
+                if (sleep > 0)
+                {
+                    Thread.Sleep(sleep);
+                }
+            }
+            Host.Quit();
+            return 0;
+        }
+
+        /// <summary>
+        /// One command, between frames; false ends the player.
+        /// </summary>
+        private static bool Run(MainScene scene, string command, ref float waitUntil)
+        {
+            string[] words = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            string verb = words.Length > 0 ? words[0] : string.Empty;
+            string error = null;
+            float seconds;
+            if (verb.Length == 0)
+            {
+                return true;
+            }
+            Console.WriteLine("> " + command);
+            switch (verb)
+            {
+                case "press":
+                    error = words.Length > 1 ? scene.Press(words[1], words.Length > 2 ? words[2] : null) : "press Component.Method [arg]";
+                    break;
+                case "click":
+                    error = words.Length > 1 ? scene.Click(command.Substring(command.IndexOf(words[1], StringComparison.Ordinal))) : "click PATH";
+                    break;
+                case "key":
+                    if (words.Length == 2 && (words[1] == "space" || words[1] == "escape"))
+                    {
+                        Host.PressKey(words[1] == "space" ? KeyCode.Space : KeyCode.Escape);
+                    }
+                    else
+                    {
+                        error = "key space|escape";
+                    }
+                    break;
+                case "focus":
+                    if (words.Length == 2 && (words[1] == "on" || words[1] == "off"))
+                    {
+                        Host.SetFocus(words[1] == "on");
+                    }
+                    else
+                    {
+                        error = "focus on|off";
+                    }
+                    break;
+                case "wait":
+                    if (words.Length == 2 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                    {
+                        waitUntil = Time.time + seconds;
+                    }
+                    else
+                    {
+                        error = "wait SECONDS";
+                    }
+                    break;
+                case "show":
+                    Console.WriteLine(scene.Show());
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    error = "unknown command: " + command + " (press, click, key, focus, wait, show, quit)";
+                    break;
+            }
+            if (error != null)
+            {
+                Console.WriteLine("! " + error);
+            }
+            return true;
+        }
+
+        private static string Option(string[] args, string name)
+        {
+            int index = Array.IndexOf(args, name);
+            return index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+        }
     }
 }

@@ -67,7 +67,7 @@ namespace Assets.Dialogs.DailyBonusDialog.Scripts
             UserDataManager.Instance.ResetDailyBonusTime();
             UserDataManager.Instance.ResetDailyBonusAmount();
 
-            // The user is saved locally before the sync, which is told not to save again.
+            // The user is saved locally before the sync, which does not save.
             UserDataManager.Instance.Save(false);
             SyncManager.Instance.Sync(ProtocolBuffers.Data.UserMessage.Types.Reason.DAILYBONUS);
             SyncManager.Instance.StartTimer();

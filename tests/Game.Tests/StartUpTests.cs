@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Infra;
+using Assets.Scripts.Managers;
+using Xunit;
+
+public class StartUpTests
+{
+    private const string BottomText = "MainCanvas/MainSceneObjectsHolder/BottomBar/BottomTextBar";
+
+    [Fact]
+    public void StartUpInstallsANewUserLogsInAndOpensTheFirstMachineOnlineOrOnLocalData()
+    {
+        using (GameTestHost game = GameTestHost.Start())
+        {
+            var logins = game.Log.Select((line, index) => new { line, index }).Where(entry => entry.line == "Login response received from server").Select(entry => entry.index).ToList();
+            int install = game.Log.IndexOf("Install response received from server");
+            Assert.True(logins.Count == 2 && logins[0] < install && install < logins[1], string.Join("\n", game.Log));
+            Assert.NotEqual(DateTime.MinValue, NetworkConnection.CurrentServerTime);
+            AssertFirstMachineOpen(game);
+        }
+
+        using (GameTestHost game = GameTestHost.Start(server: false, connected: false))
+        {
+            Assert.DoesNotContain("Login response received from server", game.Log);
+            Assert.Equal(DateTime.MinValue, NetworkConnection.CurrentServerTime);
+            AssertFirstMachineOpen(game);
+        }
+    }
+
+    private static void AssertFirstMachineOpen(GameTestHost game)
+    {
+        MachinesManager machines = GenericSingleton<MachinesManager>.Instance;
+        Assert.False(game.GameManager.LoaderCanvas.activeSelf);
+        Assert.True(game.GameManager.MainSceneObjectsHolder.activeSelf);
+        Assert.Same(machines.Machines[0], machines.CurrentMachine);
+        Assert.Equal(machines.CurrentMachine.Name, game.Text(BottomText));
+    }
+}
