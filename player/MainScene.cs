@@ -76,7 +76,9 @@ namespace Player
             {
                 ReelManager reel = slot.Reels[i] = Add<ReelManager>(slot.gameObject, "Reel" + (i + 1));
                 reel.Speed = 50f;
-                reel.SpinSymbolMax = 20;
+                // Each reel spins longer than the one before: the first stops by itself, and
+                // SlotManager.OnReelStop then stops the next, so they stop one after another.
+                reel.SpinSymbolMax = 20 + 10 * i;
                 reel.StartSpinDuration = 0.3f;
                 reel.StopSpinDuration = 0.3f;
                 reel.ReelAnimator = reel.gameObject.AddComponent<Animator>();
@@ -270,7 +272,7 @@ namespace Player
         }
 
         /// <summary>
-        /// Every active Text as "path: value", then the dialog DialogManager shows.
+        /// Every active Text as "path: value", the GUI labels, then the dialog DialogManager shows.
         /// </summary>
         public string Show()
         {
@@ -278,6 +280,10 @@ namespace Player
             foreach (Text text in this.Root.GetComponentsInChildren<Text>().Where(text => text.isActiveAndEnabled))
             {
                 lines.AppendLine(this.PathOf(text.transform) + ": " + text.text);
+            }
+            foreach (string label in Host.GuiLabels)
+            {
+                lines.AppendLine("label: " + label);
             }
             DialogManager dialogs = (DialogManager)typeof(DialogManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             BaseDialog dialog = dialogs != null ? (BaseDialog)typeof(DialogManager).GetField("_currentDisplayedDialog", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogs) : null;

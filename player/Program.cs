@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -16,8 +18,19 @@ namespace Player
             string server = Option(args, "--server") ?? "http://127.0.0.1:9080";
             if (prefs == null)
             {
-                Console.Error.WriteLine("usage: Player --prefs FILE [--server http://127.0.0.1:9080]");
+                Console.Error.WriteLine("usage: Player --prefs FILE [--server http://127.0.0.1:9080] [--set StandIn.Field=VALUE]...");
                 return 2;
+            }
+            for (int i = Array.IndexOf(args, "--set"); i >= 0 && i + 1 < args.Length; i = Array.IndexOf(args, "--set", i + 1))
+            {
+                // As the set command, before the start (e.g. the link the app is opened with).
+                string[] assignment = args[i + 1].Split(new[] { '=' }, 2);
+                string error = assignment.Length == 2 ? Set(assignment[0], assignment[1]) : "--set StandIn.Field=VALUE";
+                if (error != null)
+                {
+                    Console.Error.WriteLine(error);
+                    return 2;
+                }
             }
 
             Host.PlayerPrefsPath = prefs;
@@ -124,10 +137,13 @@ namespace Player
                 case "show":
                     Console.WriteLine(scene.Show());
                     break;
+                case "set":
+                    error = words.Length > 2 ? Set(words[1], words[2]) : "set StandIn.Field VALUE";
+                    break;
                 case "quit":
                     return false;
                 default:
-                    error = "unknown command: " + command + " (press, click, key, focus, wait, show, quit)";
+                    error = "unknown command: " + command + " (press, click, key, focus, wait, show, set, quit)";
                     break;
             }
             if (error != null)
@@ -135,6 +151,32 @@ namespace Player
                 Console.WriteLine("! " + error);
             }
             return true;
+        }
+
+        /// <summary>
+        /// What the world outside the game decides, told to a service stand-in through its public
+        /// static field (e.g. FB.AppLinkUrl, the link the app is opened with); null when set, else
+        /// why not.
+        /// </summary>
+        private static string Set(string target, string value)
+        {
+            int dot = target.LastIndexOf('.');
+            Type type = dot > 0 ? typeof(Host).Assembly.GetTypes().FirstOrDefault(candidate => candidate.Name == target.Substring(0, dot)) : null;
+            FieldInfo field = type != null ? type.GetField(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.Static) : null;
+            if (field == null || field.IsInitOnly || type.Namespace == "UnityEngine")
+            {
+                return "no stand-in field " + target;
+            }
+            try
+            {
+                field.SetValue(null, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value, true)
+                    : Convert.ChangeType(value == "null" ? null : value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            catch (Exception exception) when (exception is FormatException || exception is InvalidCastException || exception is ArgumentException)
+            {
+                return "\"" + value + "\" is not a " + field.FieldType.Name;
+            }
+            return null;
         }
 
         private static string Option(string[] args, string name)

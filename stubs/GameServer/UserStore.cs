@@ -1,11 +1,13 @@
-// The game server stand-in: what it remembers (users, offer open/redeem times, campaign links seen,
-// cache keys) and its answers to each UserMsg command and each CacheApi action, in memory only.
+// The game server stand-in: what it remembers (users, the Facebook ids installed, offer open/redeem
+// times, campaign links seen, cache keys) and its answers to each UserMsg command and each CacheApi
+// action, in memory only.
 // Messages are handled in their protobuf JSON form (.proto field names, only the fields that are set),
 // so the stand-in needs no message members beyond those the client uses.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -22,11 +24,13 @@ namespace GameServer
         private readonly Dictionary<string, JsonObject> _users = new Dictionary<string, JsonObject>();
         private readonly Dictionary<string, JsonObject> _offerTimes = new Dictionary<string, JsonObject>();
         private readonly HashSet<string> _campaignLinks = new HashSet<string>();
+        private readonly HashSet<string> _facebookIds = new HashSet<string>();
         private readonly Dictionary<string, string> _cache = new Dictionary<string, string>();
         private readonly JsonObject _offers;
 
         /// <summary>
-        /// The special offers and the sale that LOGIN answers come from the given file (Data/offers.json).
+        /// The special offers and the sale that LOGIN answers, and the campaign links that have expired,
+        /// come from the given file (Data/offers.json).
         /// </summary>
         public UserStore(string offersFile)
         {
@@ -67,14 +71,21 @@ namespace GameServer
             {
                 JsonObject user;
                 bool known = this._users.TryGetValue(uid, out user);
+                // A Facebook user is keyed by the Facebook id too: the first LOGIN that carries it
+                // needs an INSTALL, as a new user does.
+                string fbId = (string)message["user"]?["fbId"] ?? string.Empty;
                 switch ((string)message["cmd"]["type"])
                 {
                     case "INSTALL":
                         this._users[uid] = Copy(message["user"]);
+                        if (fbId.Length > 0)
+                        {
+                            this._facebookIds.Add(fbId);
+                        }
                         break;
 
                     case "LOGIN":
-                        if (!known)
+                        if (!known || (fbId.Length > 0 && !this._facebookIds.Contains(fbId)))
                         {
                             return Fail(response, "InstallNeeded");
                         }
@@ -130,8 +141,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Answers a Cache request with the key's value after the action (SET, MOD, APPEND, PREPEND);
-        /// keys are kept per user.
+        /// Answers a Cache request with the key's value after the action (SET, MOD, APPEND, PREPEND;
+        /// GET leaves it); keys are kept per user.
         /// </summary>
         public JsonObject HandleCache(JsonObject request)
         {
@@ -228,13 +239,15 @@ namespace GameServer
 
         /// <summary>
         /// The coins of the link's rwrd value; Redeemed when this user sent that link before. A link
-        /// without a positive rwrd gets no bonus data (the client shows the coupon as expired).
+        /// without a positive rwrd, or listed in expiredCampaignLinks, gets no bonus data (the client
+        /// shows the coupon as expired).
         /// </summary>
         private void AddCampaignBonus(string uid, string link, JsonObject response)
         {
             Match reward = Regex.Match(link ?? string.Empty, @"rwrd=(\d+)");
             int coins;
-            if (!reward.Success || !int.TryParse(reward.Groups[1].Value, out coins) || coins <= 0)
+            JsonArray expired = this._offers["expiredCampaignLinks"]?.AsArray() ?? new JsonArray();
+            if (!reward.Success || !int.TryParse(reward.Groups[1].Value, out coins) || coins <= 0 || expired.Any(entry => (string)entry == link))
             {
                 return;
             }

@@ -351,10 +351,11 @@ namespace UnityEngine
     public sealed class GUI
     {
         /// <summary>
-        /// Nothing is drawn (OnGUI is never called).
+        /// Nothing is drawn; the text is kept in Host.GuiLabels for this frame.
         /// </summary>
         public static void Label(Rect position, string text)
         {
+            Host.GuiLabels.Add(text);
         }
     }
 }

@@ -31,6 +31,11 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
 
         /// <summary>
+        /// The texts of the GUI.Label calls of this frame's OnGUI pass.
+        /// </summary>
+        public static readonly List<string> GuiLabels = new List<string>();
+
+        /// <summary>
         /// Raised when the game calls Application.Quit; the player should then end.
         /// </summary>
         public static event Action QuitCalled;
@@ -63,7 +68,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: Time moves on by deltaTime; Start, Update, coroutines and Invoke timers,
+        /// One frame: Time moves on by deltaTime; Start, Update, coroutines and Invoke timers, OnGUI,
         /// end-of-frame coroutines, then deferred destroys.
         /// </summary>
         public static void RunFrame(float deltaTime = DefaultFrameTime)
@@ -166,6 +171,7 @@ namespace UnityEngine
             Application.ClearLogHandlers();
             Application.targetFrameRate = 0;
             OpenedUrls.Clear();
+            GuiLabels.Clear();
             QuitRequested = false;
             Platform = RuntimePlatform.Android;
             IsConnectedToNetwork = true;

@@ -1,5 +1,5 @@
 // Unity engine stand-in: the player loop. It keeps every object, runs the lifecycle (Awake, OnEnable,
-// Start, Update, OnDisable, OnDestroy), coroutines, Invoke timers and deferred destroys, one frame per
+// Start, Update, OnGUI, OnDisable, OnDestroy), coroutines, Invoke timers and deferred destroys, one frame per
 // Host.RunFrame call. Exceptions thrown by scripts are logged and the frame goes on, as in Unity.
 using System;
 using System.Collections;
@@ -72,6 +72,14 @@ namespace UnityEngine
                 if (!coroutine.done && !(coroutine.waitingFor is WaitForEndOfFrame) && IsReady(coroutine))
                 {
                     Step(coroutine);
+                }
+            }
+            Host.GuiLabels.Clear();
+            foreach (MonoBehaviour behaviour in Behaviours.ToArray())
+            {
+                if (behaviour.started && behaviour.enabledCalled && !behaviour.destroyed)
+                {
+                    Send(behaviour, "OnGUI");
                 }
             }
             foreach (Coroutine coroutine in Coroutines.ToArray())

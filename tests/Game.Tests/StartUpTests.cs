@@ -36,5 +36,6 @@ public class StartUpTests
         Assert.True(game.GameManager.MainSceneObjectsHolder.activeSelf);
         Assert.Same(machines.Machines[0], machines.CurrentMachine);
         Assert.Equal(machines.CurrentMachine.Name, game.Text(BottomText));
+        Assert.True(game.Logged("Initial flow started"));
     }
 }

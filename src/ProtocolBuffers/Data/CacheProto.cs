@@ -1,5 +1,5 @@
 // message Cache {
-//   enum Action { SET = 0; MOD = 1; APPEND = 2; PREPEND = 3; }
+//   enum Action { SET = 0; MOD = 1; APPEND = 2; PREPEND = 3; GET = 4; }
 //   optional string uid = 1;
 //   optional string sid = 2;
 //   optional Action action = 3;
@@ -32,6 +32,7 @@ namespace ProtocolBuffers.Data {
         MOD = 1,
         APPEND = 2,
         PREPEND = 3,
+        GET = 4,
       }
     }
 

@@ -29,7 +29,7 @@ namespace Assets.Scripts.Highscore
             }
             
             // get initial value from local storage
-            currentValue = PlayerPrefs.GetInt("Highscore", 0);
+            newValue = currentValue = PlayerPrefs.GetInt("Highscore", 0);
             SetTextValue();
         }
 

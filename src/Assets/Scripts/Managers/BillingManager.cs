@@ -181,7 +181,7 @@ namespace Assets.Scripts.Managers
       purchase.SetStore(Helpers.Helpers.GetStoreForProto());
       purchase.SetCurrencyType(1);
       purchase.SetAmount(package.Coins);
-      purchase.SetPrice((int)(package.Price * 100));
+      purchase.SetPrice((int)Math.Round(package.Price * 100));
       purchase.SetTransactionId(orderId);
       purchase.SetReceipt(purchaseToken);
       purchase.SetUid(GenericSingleton<UserDataManager>.Instance.User.Uid);

@@ -49,6 +49,7 @@ namespace Assets.Scripts.Managers
 						{
 							if (ex == null)
 							{
+								SendInitialAppEvents();
 								ShowStartingDialogs(true);
 							}
 							else

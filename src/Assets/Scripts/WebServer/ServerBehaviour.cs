@@ -66,6 +66,11 @@ namespace Assets.Scripts.WebServer
             }
         }
 
+        private void OnDestroy()
+        {
+            StopServer();
+        }
+
         private void HttpAsyncCallbackHandler(IAsyncResult result)
         {
             try

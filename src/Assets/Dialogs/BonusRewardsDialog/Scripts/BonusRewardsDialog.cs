@@ -3,6 +3,8 @@ using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
+using Assets.Scripts.Network;
+using ProtocolBuffers.Data;
 using BRIRENEX.Common.Extensions;
 using UnityEngine;
 
@@ -29,6 +31,7 @@ namespace Assets.Dialogs.BonusRewardsDialog.Scripts
 
             // The sign-in bonus is offered only to guest users.
             SignInBonusPanel.gameObject.SetActive(GenericSingleton<UserDataManager>.Instance.IsGuest);
+            CacheRequestHandler.HandleCacheRequest(Cache.Types.Action.GET, "UserLikedUs", string.Empty, 0, CheckUserLike);
             StartCoroutine(SetScrollbar());
         }
 

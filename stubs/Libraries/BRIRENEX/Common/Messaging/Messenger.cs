@@ -22,8 +22,9 @@ namespace BRIRENEX.Common.Messaging
         private readonly Dictionary<Type, List<Subscription>> _subscriptions = new Dictionary<Type, List<Subscription>>();
 
         /// <summary>
-        /// The filter, when given, is asked for each payload. Subscriptions are always kept until
-        /// unsubscribed (keepAlive is accepted for the callers' signature).
+        /// The filter, when given, is asked for each payload. Unless keepAlive, the bus does not keep
+        /// its subscriber alive: a subscription whose target is a destroyed Unity object is dropped
+        /// (callers such as the waiting dialog never unsubscribe).
         /// </summary>
         public void Subscribe<T>(Action<T> callback, Predicate<T> filter = null, bool keepAlive = false)
         {
@@ -33,7 +34,7 @@ namespace BRIRENEX.Common.Messaging
                 list = new List<Subscription>();
                 this._subscriptions.Add(typeof(T), list);
             }
-            list.Add(new Subscription(callback, filter));
+            list.Add(new Subscription(callback, filter, keepAlive));
         }
 
         public void Unsubscribe<T>(Action<T> callback)
@@ -62,6 +63,11 @@ namespace BRIRENEX.Common.Messaging
                 {
                     continue;
                 }
+                if (!subscription.KeepAlive && subscription.Callback.Target is UnityEngine.Object target && target == null)
+                {
+                    list.Remove(subscription);
+                    continue;
+                }
                 var filter = (Predicate<T>)subscription.Filter;
                 if (filter == null || filter(payload))
                 {
@@ -72,15 +78,18 @@ namespace BRIRENEX.Common.Messaging
 
         private sealed class Subscription
         {
-            public Subscription(Delegate callback, Delegate filter)
+            public Subscription(Delegate callback, Delegate filter, bool keepAlive)
             {
                 this.Callback = callback;
                 this.Filter = filter;
+                this.KeepAlive = keepAlive;
             }
 
             public Delegate Callback { get; private set; }
 
             public Delegate Filter { get; private set; }
+
+            public bool KeepAlive { get; private set; }
         }
     }
 }
