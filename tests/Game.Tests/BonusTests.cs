@@ -43,20 +43,6 @@ public class BonusTests
         });
     }
 
-    /// <summary>
-    /// Dismisses every dialog shown or queued, as their close buttons would.
-    /// </summary>
-    internal static void CloseDialogs(GameTestHost game)
-    {
-        game.RunFor(0.5f);
-        for (int i = 0; i < 10 && DialogManager.Instance.IsDisplayingDialog(); i++)
-        {
-            game.Find<BaseDialog>().DismissDialog();
-            game.RunFor(0.5f);
-        }
-        Assert.False(DialogManager.Instance.IsDisplayingDialog());
-    }
-
     internal static BonusRewardsDialog OpenHub(GameTestHost game)
     {
         Assert.Null(game.Press("TopBarManager.OnBonusPress"));
@@ -82,7 +68,7 @@ public class BonusTests
     {
         using (GameTestHost game = Start())
         {
-            CloseDialogs(game);
+            game.CloseDialogs();
             BonusRewardsDialog hub = OpenHub(game);
             Assert.NotNull(hub);
             Assert.True(hub.HourlyBonusPanel.gameObject.activeSelf && !hub.HourlyBonusPanel.CollectButton.gameObject.activeSelf);
@@ -109,7 +95,7 @@ public class BonusTests
     {
         using (GameTestHost game = Start())
         {
-            CloseDialogs(game);
+            game.CloseDialogs();
             SetHoursAgo(3.5);
             long credits = Users.User.Credits;
             BonusRewardsDialog hub = OpenHub(game);
@@ -135,7 +121,7 @@ public class BonusTests
     {
         using (GameTestHost game = Start())
         {
-            CloseDialogs(game);
+            game.CloseDialogs();
             SetHoursAgo(Bonus.HourlyBonusMax + 4.5);
             long credits = Users.User.Credits;
             OpenHub(game);
@@ -197,7 +183,7 @@ public class BonusTests
         string savedUser;
         using (GameTestHost game = Start())
         {
-            CloseDialogs(game);
+            game.CloseDialogs();
             foreach (bool doubled in new[] { true, false })
             {
                 Users.User.NextDailyBonusAmount = 20000;

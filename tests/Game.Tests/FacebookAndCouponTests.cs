@@ -87,9 +87,9 @@ public class FacebookAndCouponTests
             Assert.Same(picture, game.GameManager.Tournament.CurrentTournament.TournamentData.CurrentUser.Picture);
 
             // Signing out in the settings makes a guest again, without the picture.
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             Assert.False(BonusTests.OpenHub(game).SignInBonusPanel.gameObject.activeSelf);
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             Assert.Null(game.Press("TopBarManager.OnSettingsPress"));
             game.RunFor(0.3f);
             Assert.Null(game.Press("SettingsDialog.OnFacebookLoginPress"));
@@ -114,7 +114,7 @@ public class FacebookAndCouponTests
             Assert.NotNull(game.Find<DailyBonusDialog>());
             Assert.True(Users.IsGuest);
             Assert.False(FB.IsLoggedIn);
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
 
             FB.NextLoginForTest = FB.LoginOutcome.Fail;
             BonusTests.OpenHub(game);
@@ -123,7 +123,7 @@ public class FacebookAndCouponTests
             Assert.Null(game.Find<BonusRewardsDialog>());
             Assert.Equal("Could not connect to Facebook", game.Find<CommonMessageDialog>().TitleText.text);
             Assert.True(Users.IsGuest);
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
 
             Host.IsConnectedToNetwork = false;
             BonusTests.OpenHub(game);
@@ -141,7 +141,7 @@ public class FacebookAndCouponTests
     {
         using (GameTestHost game = BonusTests.Start())
         {
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             GenericSingleton<FacebookHelper>.Instance.Login(null);
             BonusRewardsDialog hub = BonusTests.OpenHub(game);
             Assert.True(game.Logged("Graph GET /me/likes/"));
@@ -161,7 +161,7 @@ public class FacebookAndCouponTests
             Assert.Equal("1", CacheValue("UserLikedUs"));
 
             // Stored on both sides: the panel stays hidden and Facebook is not asked again.
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             int logged = game.Log.Count;
             hub = BonusTests.OpenHub(game);
             Assert.False(hub.MiscBonusPanel.gameObject.activeSelf);
@@ -176,7 +176,7 @@ public class FacebookAndCouponTests
     {
         using (GameTestHost game = BonusTests.Start())
         {
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             GenericSingleton<FacebookHelper>.Instance.Login(null);
             BonusRewardsDialog hub = BonusTests.OpenHub(game);
             long credits = Users.User.Credits;
@@ -188,7 +188,7 @@ public class FacebookAndCouponTests
             Assert.Equal(string.Empty, CacheValue("UserLikedUs"));
 
             // Liked elsewhere (nothing stored on this device): the panel is not offered.
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             FB.PageLikedForTest = true;
             hub = BonusTests.OpenHub(game);
             Assert.True(game.Logged("UserLikedUs: True"));
@@ -214,7 +214,7 @@ public class FacebookAndCouponTests
             game.RunFor(0.5f);
             // The starting dialogs waited for the link.
             Assert.NotNull(game.Find<DailyBonusDialog>());
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             long credits = Users.User.Credits;
 
             // A push with the same link is re-read at every return to the game.
@@ -224,7 +224,7 @@ public class FacebookAndCouponTests
             Assert.True(coupon.CollectedText.activeSelf && !coupon.ExpiredText.activeSelf && !coupon.NormalDialog.activeSelf);
             Assert.True(coupon.IsDismissible());
             Assert.Equal(credits, Users.User.Credits);
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
 
             FB.AppLinkUrl = ExpiredLink;
             AppoxeePlugin.LastPush = null;
@@ -242,12 +242,12 @@ public class FacebookAndCouponTests
         {
             game.RunFor(0.5f);
             Assert.NotNull(game.Find<DailyBonusDialog>());
-            BonusTests.CloseDialogs(game);
+            game.CloseDialogs();
             foreach (string link in new[] { "https://fb.me/vegasslots?rwrd=abc", "https://fb.me/vegasslots?campaign=spring", Link, Link })
             {
                 FB.AppLinkUrl = link;
                 LeaveAndReturn(game);
-                BonusTests.CloseDialogs(game);
+                game.CloseDialogs();
             }
             Assert.EndsWith("was added to user", Assert.Single(game.Log, line => line.StartsWith("Campaign bonus from")));
         }

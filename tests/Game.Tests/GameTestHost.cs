@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Managers;
 using GameServer;
 using Player;
@@ -96,6 +97,20 @@ public sealed class GameTestHost : IDisposable
         host.Scene = MainScene.Build();
         Assert.True(host.RunUntilLogged(InitCompleted, 30f), "start-up did not complete:\n" + string.Join("\n", host.Log));
         return host;
+    }
+
+    /// <summary>
+    /// Dismisses every dialog shown or queued, as their close buttons would.
+    /// </summary>
+    public void CloseDialogs()
+    {
+        RunFor(0.5f);
+        for (int i = 0; i < 10 && DialogManager.Instance.IsDisplayingDialog(); i++)
+        {
+            Find<BaseDialog>().DismissDialog();
+            RunFor(0.5f);
+        }
+        Assert.False(DialogManager.Instance.IsDisplayingDialog());
     }
 
     public void RunFor(float seconds)

@@ -53,7 +53,7 @@ public class PushSupportAnalyticsTests
             sdk.NotificationCount = 3;
             Assert.True(game.RunUntilLogged("[Helpshift stand-in] notification count 3", 5f));
             Assert.True(game.GameManager.TopBar.SupportNotificationBadge.activeSelf);
-            SettingsQuitHighscoreTests.CloseDialogs(game);
+            game.CloseDialogs();
             SettingsDialog settings = SettingsQuitHighscoreTests.OpenSettings(game);
             Assert.True(settings.NotificationBadge.activeSelf);
             Assert.Equal("3", settings.NotificationBadgeText.text);

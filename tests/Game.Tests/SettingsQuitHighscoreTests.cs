@@ -13,20 +13,6 @@ public class SettingsQuitHighscoreTests
 {
     private const string Highscore16By9 = "MainCanvas/Highscore/view16by9/text";
 
-    /// <summary>
-    /// Closes the starting dialogs (daily bonus, offers, ...) as their own buttons would.
-    /// </summary>
-    internal static void CloseDialogs(GameTestHost game)
-    {
-        game.RunFor(1f);
-        for (int i = 0; i < 10 && DialogManager.Instance.IsDisplayingDialog(); i++)
-        {
-            game.Find<BaseDialog>().DismissDialog();
-            game.RunFor(1f);
-        }
-        Assert.False(DialogManager.Instance.IsDisplayingDialog());
-    }
-
     internal static SettingsDialog OpenSettings(GameTestHost game)
     {
         Assert.Null(game.Press("TopBarManager.OnSettingsPress"));
@@ -39,7 +25,7 @@ public class SettingsQuitHighscoreTests
     {
         using (GameTestHost game = GameTestHost.Start())
         {
-            CloseDialogs(game);
+            game.CloseDialogs();
             SettingsDialog settings = OpenSettings(game);
             Assert.Equal("Connect to Facebook", settings.LoginButtonTitle.text);
             var gameSettings = GenericSingleton<GameProperties>.Instance.Settings;
@@ -69,7 +55,7 @@ public class SettingsQuitHighscoreTests
             UserDataManager users = GenericSingleton<UserDataManager>.Instance;
             Assert.False(users.IsGuest);
             Assert.Equal(users.User.Uid, AppoxeePlugin.Current.DeviceAlias);
-            CloseDialogs(game);
+            game.CloseDialogs();
             settings = OpenSettings(game);
             Assert.Equal("Sign out from Facebook", settings.LoginButtonTitle.text);
             Assert.Null(game.Press("SettingsDialog.OnFacebookLoginPress"));
@@ -90,7 +76,7 @@ public class SettingsQuitHighscoreTests
             Host.PressKey(KeyCode.Escape);
             game.RunFor(0.2f);
             Assert.Same(starting, game.Find<BaseDialog>());
-            CloseDialogs(game);
+            game.CloseDialogs();
 
             OpenSettings(game);
             Host.PressKey(KeyCode.Escape);
