@@ -119,6 +119,7 @@ public class SlotJobsTests
             game.Press("BetSelectionManager.IncrementBet");
             Assert.Equal("250", game.Text(BetText));
             Assert.Equal(250, GenericSingleton<LocalSettingsManager>.Instance.LocalData.UserCurrentSavedBet);
+            Assert.Equal(100, GenericSingleton<LocalSettingsManager>.Instance.LocalData.UserPreviousBet);
             Assert.True(bets.ButtonMinus.interactable && bets.ButtonPlus.interactable);
 
             game.Press("BetSelectionManager.MaxBet");

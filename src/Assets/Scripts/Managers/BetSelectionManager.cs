@@ -145,10 +145,11 @@ namespace Assets.Scripts.Managers
 
     private void ChangeBet(int betIndex)
     {
-      GenericSingleton<LocalSettingsManager>.Instance.LocalData.UserPreviousBet =
+      var localData = GenericSingleton<LocalSettingsManager>.Instance.LocalData;
+      localData.UserPreviousBet =
         GenericSingleton<UserDataManager>.Instance.CurrentBet;
       GenericSingleton<UserDataManager>.Instance.CurrentBetIndex = betIndex;
-      GenericSingleton<LocalSettingsManager>.Instance.LocalData.UserCurrentSavedBet =
+      localData.UserCurrentSavedBet =
         GenericSingleton<UserDataManager>.Instance.CurrentBet;
       GenericSingleton<LocalSettingsManager>.Instance.Save();
       Events.Events.DispatchBetChanged(GenericSingleton<UserDataManager>.Instance.CurrentBet);
