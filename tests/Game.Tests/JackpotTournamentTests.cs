@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Asset.Scripts;
 using Assets.Dialogs.JackpotWinDialog.Scripts;
@@ -12,6 +14,7 @@ using Assets.Scripts.Infra;
 using Assets.Scripts.JsonDataObjects;
 using Assets.Scripts.Managers;
 using cyreno.Unity.Infrastructure.Serialization.Json;
+using cyreno.Unity.Infrastructure.Timers;
 using UnityEngine;
 using Xunit;
 
@@ -163,10 +166,16 @@ public class JackpotTournamentTests
             int bots = round.Users.Length;
             long prize = round.Prize;
 
+            // Saved where the decimal separator is a comma: the bots' spin intervals come back as they were.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Host.SetFocus(false);
+            Assert.Equal(round.Users.Select(user => user.SpinInterval), bronze.LoadLastTournamentSnapshot().Users.Select(user => user.SpinInterval));
+            CultureInfo.CurrentCulture = culture;
             LiveTournamentSuspendSnapshot saved = JsonMapper.Default.ToObject<LiveTournamentSuspendSnapshot>(PlayerPrefs.GetString("Bronze_tournament_data"));
             Assert.Equal(round.Id, saved.Id);
             Assert.Equal(points, saved.CurrentUser.Points);
+            Assert.Equal(round.Users.Select(user => user.Id), saved.Users.Select(user => user.Id));
             Assert.Equal(bots, PlayerPrefs.GetString("Bronze_tournament_bots_data").Split(';').Length);
 
             // Away for five minutes: the bots play them through, in steps of five seconds.
@@ -181,7 +190,53 @@ public class JackpotTournamentTests
             Assert.True(round.Users.Length > bots);
             Assert.Equal(prize + (round.Users.Length - bots) * GameProperties.Instance.GameData.Tournament.TournamentPrizepoolContributionList[0], round.Prize);
             Assert.Equal(StringFormatHelper.FormatMoneyOverThreshold((long)(round.Prize * 0.6)) + " CREDITS", game.Text(Bar + "PointsValueText"));
+            // Each bot bets again in the steps that its spin interval (under ten seconds) allows.
+            Assert.True(round.Users.Max(user => user.Wins) >= 8);
+
+            // Back in the same timeline with a save of a round already over: a new round begins.
+            Host.SetFocus(false);
+            saved = JsonMapper.Default.ToObject<LiveTournamentSuspendSnapshot>(PlayerPrefs.GetString("Bronze_tournament_data"));
+            saved.StartTime = saved.StartTime.AddMinutes(-11);
+            PlayerPrefs.SetString("Bronze_tournament_data", JsonMapper.Default.ToJson(saved));
+            Host.SetFocus(true);
+            Assert.NotEqual(round.Id, bronze.TournamentData.Id);
+            Assert.Equal(0, bronze.TournamentData.CurrentUser.Points);
         }
+    }
+
+    [Fact]
+    public void ComingBackInTheWaitWithNoSaveSettlesNothing()
+    {
+        using (GameTestHost game = StartPlaying(ShortTournaments))
+        {
+            BestVegasTournament bronze = game.GameManager.Tournament.Tournaments[0];
+            Host.SetFocus(false);
+            PlayerPrefs.DeleteKey("Bronze_tournament_data");
+            // The timer measures the time away from its start: a round (one minute) and more ago.
+            object timer = typeof(BestVegasTournament).GetField("_tournamentTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bronze);
+            FieldInfo startTime = typeof(TimelinedTimer).GetField("_timerStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
+            startTime.SetValue(timer, ((DateTime)startTime.GetValue(timer)).AddSeconds(-61));
+            long credits = Credits;
+            Host.SetFocus(true);
+            game.RunFor(0.5f);
+            Assert.DoesNotContain(game.Log, message => message.Contains("Exception"));
+            Assert.Equal(credits, Credits);
+        }
+    }
+
+    [Fact]
+    public void ATimerBegunFromALaterPhaseStaysInItWhileSuspendedAndContinuesInIt()
+    {
+        var events = new List<string>();
+        var timer = new TimelinedTimer(new[] { new TimerTimeline("round", TimeSpan.FromMinutes(10)), new TimerTimeline("wait", TimeSpan.FromMinutes(2)) });
+        timer.TimelineStarted += (sender, e) => events.Add("started " + e.TimelineId);
+        timer.TimelineEnded += (sender, e) => events.Add("ended " + e.TimelineId);
+        timer.TimelineContinued += (sender, e) => events.Add("continued " + e.TimelineId);
+        timer.BeginFromTimeline("wait", 1000f);
+        timer.SuspendTimer();
+        timer.Update(11 * 60);
+        timer.ContinueTimer();
+        Assert.Equal(new[] { "started wait", "continued wait" }, events);
     }
 
     [Fact]
@@ -202,10 +257,15 @@ public class JackpotTournamentTests
                 .ToDictionary(key => key, key => PlayerPrefs.GetString(key));
         }
 
+        // Started five minutes before the save: the save already holds the bots' play until then.
+        LiveTournamentSuspendSnapshot bronzeSaved = JsonMapper.Default.ToObject<LiveTournamentSuspendSnapshot>(saved["Bronze_tournament_data"]);
+        bronzeSaved.StartTime = bronzeSaved.StartTime.AddMinutes(-5);
+        saved["Bronze_tournament_data"] = JsonMapper.Default.ToJson(bronzeSaved);
         using (GameTestHost game = StartPlaying(() => Store(saved)))
         {
             BestVegasTournament bronze = game.GameManager.Tournament.Tournaments[0];
             Assert.Equal(id, bronze.TournamentData.Id);
+            Assert.Equal(bronzeSaved.Prize, bronze.TournamentData.Prize);
             Assert.Equal(points, bronze.TournamentData.CurrentUser.Points);
             Assert.Equal(1, bronze.TournamentData.CurrentUser.Position);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using cyreno.Unity.Infrastructure.Timers;
 using BRIRENEX.Common.Tasks.Timeout;
@@ -251,9 +252,10 @@ namespace Asset.Scripts
             _tournamentBotBetTimer.StartTimer();
 
             _tournamentAddFakeBot.StopTimer();
-            TimeSpan offsetTime = TimeSpan.FromMilliseconds(offsetMilliseconds);
-            // The offset is the time already elapsed in the round. Bots are fast-forwarded through
-            // it in steps of _secondsBetweenBets.
+            // The offset is the time already elapsed in the round, and the save holds the bots'
+            // state up to SuspendedAtTime. Bots are fast-forwarded through the rest of it in steps
+            // of _secondsBetweenBets.
+            TimeSpan offsetTime = TimeSpan.FromMilliseconds(offsetMilliseconds) - (snapshot.SuspendedAtTime - snapshot.StartTime);
             SimulateBotsActivityDuring(offsetTime);
 
             UpdateVisualStateAfterBotSimulation();
@@ -321,7 +323,7 @@ namespace Asset.Scripts
         /// <param name="offsetMilliseconds">Offset in milliseconds.</param>
         private void StartNewTournamentWithOffset(DateTime startedAt, float offsetMilliseconds)
         {
-            _tournamentTimeline.Start(startedAt, offsetMilliseconds);
+            StartNewTournament(true, startedAt, offsetMilliseconds);
         }
 
         /// <summary>
@@ -562,7 +564,7 @@ namespace Asset.Scripts
                 // Format from SaveBotsState: users separated by ';', seven fields separated by
                 // ','. The field order here must match the write side, and names must not contain
                 // either separator.
-                string[] botsArray = botsString.Split(';');
+                string[] botsArray = botsString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
                 tournamentSnapshot.Users = new LiveTournamentUserSnapshot[botsArray.Length];
 
@@ -579,8 +581,8 @@ namespace Asset.Scripts
                         Position = Int32.Parse(botProperties[2]),
                         Points = Int64.Parse(botProperties[3]),
                         Wins = Int32.Parse(botProperties[4]),
-                        Balance = Double.Parse(botProperties[5]),
-                        SpinInterval = Double.Parse(botProperties[6])
+                        Balance = Double.Parse(botProperties[5], CultureInfo.InvariantCulture),
+                        SpinInterval = Double.Parse(botProperties[6], CultureInfo.InvariantCulture)
                     };
                 }
                 
@@ -597,7 +599,7 @@ namespace Asset.Scripts
             string botsString = String.Empty;
             foreach (LiveTournamentUser bot in TournamentData.Users)
             {
-                botsString += String.Format("{0},{1},{2},{3},{4},{5},{6};",
+                botsString += String.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6};",
                                             bot.Id,
                                             bot.Name,
                                             bot.Position,
@@ -609,7 +611,7 @@ namespace Asset.Scripts
             }
 
             // Drops the trailing ';' so Split yields no empty last entry.
-            botsString = botsString.Remove(botsString.Length - 1);
+            botsString = botsString.TrimEnd(';');
 
             PlayerPrefs.SetString(TournamentBotsLocalDataKey, botsString);
         }
@@ -834,6 +836,12 @@ namespace Asset.Scripts
             int simulationConut = Mathf.CeilToInt((float)timeSpan.TotalSeconds / _secondsBetweenBets);
             for (int i = 0; i < simulationConut; i++)
             {
+                // Real time stands still here, so each pass moves the bots' last bets one step
+                // into the past, as the step would have.
+                foreach (LiveTournamentUser user in TournamentData.Users)
+                {
+                    user.LastBetTime -= TimeSpan.FromSeconds(_secondsBetweenBets);
+                }
                 AddFakeUsers();
                 DoFakeUserBet();
             }
@@ -1351,8 +1359,8 @@ namespace Asset.Scripts
             LiveTournamentSuspendSnapshot snapshot = LoadLastTournamentSnapshot();
 
             _currentTimelineId = e.TimelineId;
-            // The save was taken while already waiting, so there is no round left to settle.
-            if (snapshot.IsWaitForNextSnapshot)
+            // No save, or one taken while already waiting, leaves no round to settle.
+            if (snapshot == null || snapshot.IsWaitForNextSnapshot)
             {
                 return;
             }

@@ -86,6 +86,7 @@ namespace Assets.Scripts.JsonDataObjects
                 Prize = data.Prize,
                 Duration = data.Duration,
                 StartTime = tournamentStartTime,
+                Users = System.Array.ConvertAll(data.Users, LiveTournamentUserSnapshot.TakeSnapshot),
                 CurrentUser = LiveTournamentUserSnapshot.TakeSnapshot(data.CurrentUser),
                 IsWaitForNextSnapshot = false,
             };
@@ -106,7 +107,7 @@ namespace Assets.Scripts.JsonDataObjects
             // only the first 3 and leaves the other 7 unchanged.
             for (var i = 0; i < liveData.Users.Length; i++)
             {
-                // Throws if Users is null, which is the case for snapshots made by TakeSnapshot or
+                // Throws if Users is null, which is the case for snapshots made by
                 // TakeWaitForNextSnapshot.
                 if (Users.Length > i)
                 {

@@ -136,13 +136,19 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			}
 			_state = TimerState.Started;
 			SetToTimeline(node);
+			// ContinueTimer walks the elapsed time from the first phase, so the phases before this
+			// one count as elapsed too.
+			float before = 0;
+			for (TimerTimelineNode first = _timelinesTree.FirstNode; first != node; first = first.Next) {
+				before += first.Value.DurationMilliseconds;
+			}
 			if (!_wasStarted) {
 				// Backdated by the offset in milliseconds, so catch-up counts the part of the
 				// phase that is skipped.
-				_timerStartTime = DateTime.Now - TimeSpan.FromMilliseconds(offset);
+				_timerStartTime = DateTime.Now - TimeSpan.FromMilliseconds(before + offset);
 				_wasStarted = true;
 			}
-			_currentTimeline.Start(_timerStartTime, offset);
+			_currentTimeline.Start(_timerStartTime + TimeSpan.FromMilliseconds(before), offset);
 		}
 
 		public void StopTimer() {
@@ -167,8 +173,9 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			_currentTimeline.Stop();
 			_state = TimerState.Suspended;
 			// ContinueTimer walks the ring from the first phase, so the position has to begin
-			// there.
+			// there, stopped like the phase it leaves.
 			ResetToFirstTimeline();
+			_currentTimeline.Stop();
 		}
 
 		public void ContinueTimer() {

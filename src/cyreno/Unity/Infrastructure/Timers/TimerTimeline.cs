@@ -69,6 +69,7 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			_ended = false;
 			// Backdated so StartedAt shows when the phase would have begun.
 			_startedAt = DateTime.Now - TimeSpan.FromMilliseconds(offsetMilliseconds);
+			_endsAt = _startedAt + _duration;
 			_lastedTime = offsetMilliseconds;
 			OnContinued(_lastedTime);
 		}
