@@ -16,24 +16,28 @@ namespace Assets.Scripts.WebServer
 
         public WebPages Pages;
         private List<Action> _actionQueue = new List<Action>();
+        private readonly object _queueLock = new object();
 
         private void Update()
         {
-            if (_actionQueue != null && _actionQueue.Count > 0)
+            lock (_queueLock)
             {
-                for (int i = 0; i < _actionQueue.Count; i++)
+                if (_actionQueue != null && _actionQueue.Count > 0)
                 {
-                    try
+                    for (int i = 0; i < _actionQueue.Count; i++)
                     {
-                        _actionQueue[i].Invoke();
+                        try
+                        {
+                            _actionQueue[i].Invoke();
+                        }
+                        catch (Exception ex)
+                        {
+                            LogMessage.LogCaughtException("Action invoke failed. Reason:\n" + ex.Message, ex.StackTrace);
+                        }
                     }
-                    catch (Exception ex)
-                    {
-                        LogMessage.LogCaughtException("Action invoke failed. Reason:\n" + ex.Message, ex.StackTrace);
-                    }
-                }
 
-                _actionQueue = new List<Action>();
+                    _actionQueue = new List<Action>();
+                }
             }
         }
 
@@ -41,61 +45,64 @@ namespace Assets.Scripts.WebServer
         {
             try
             {
-                _actionQueue.Add(delegate
+                lock (_queueLock)
                 {
-                    response.WriteLine("<!DOCTYPE html>");
-                    response.WriteLine(Pages.GetHeader());
-                    response.WriteLine(Pages.GetSideBar());
-                });
-
-                if (requestUri.Contains("/"))
-                {
-                    var reqArray = requestUri.Split(new[] {"/"}, StringSplitOptions.None);
-                    var pageType = reqArray[1];
-
-                    switch (pageType)
+                    _actionQueue.Add(delegate
                     {
-                        case MainPageCmd: // main
-                        {
-                            _actionQueue.Add(delegate { response.WriteLine(Pages.GetMainPage()); });
-                            break;
-                        }
-                        case SceneViewPageCmd: // scene
-                        {
-                            _actionQueue.Add(delegate { response.WriteLine(Pages.GetSceneViewPage()); });
-                            break;
-                        }
-                        case AnalyticsPageCmd: // analytics
-                        {
-                            _actionQueue.Add(delegate { response.WriteLine(Pages.GetAnalyticsPage()); });
-                            break;
-                        }
-                        case ConsolePageCmd: // console
-                        {
-                           _actionQueue.Add(delegate { response.WriteLine(Pages.GetConsolePage()); });
-                            break;
-                        }
-                        case GameDataPageCmd: // game data
-                        {
-                            _actionQueue.Add(delegate { response.WriteLine(Pages.GetGameDataPage()); });
-                            break;
-                        }
-                        case BugReportPageCmd: // bug report
-                        {
-                            _actionQueue.Add(delegate { response.WriteLine(Pages.GetBugReportPage()); });
-                            break;
-                        }
-                        default: // main
-                            _actionQueue.Add(delegate { response.WriteLine(Pages.GetMainPage()); });
-                            break;
-                    }
-                }
+                        response.WriteLine("<!DOCTYPE html>");
+                        response.WriteLine(Pages.GetHeader());
+                        response.WriteLine(Pages.GetSideBar());
+                    });
 
-                _actionQueue.Add(delegate
-                {
-                    response.WriteLine("</html>");
-                    response.Close();
-                });
+                    if (requestUri.Contains("/"))
+                    {
+                        var reqArray = requestUri.Split(new[] {"/"}, StringSplitOptions.None);
+                        var pageType = reqArray[1];
+
+                        switch (pageType)
+                        {
+                            case MainPageCmd: // main
+                            {
+                                _actionQueue.Add(delegate { response.WriteLine(Pages.GetMainPage()); });
+                                break;
+                            }
+                            case SceneViewPageCmd: // scene
+                            {
+                                _actionQueue.Add(delegate { response.WriteLine(Pages.GetSceneViewPage()); });
+                                break;
+                            }
+                            case AnalyticsPageCmd: // analytics
+                            {
+                                _actionQueue.Add(delegate { response.WriteLine(Pages.GetAnalyticsPage()); });
+                                break;
+                            }
+                            case ConsolePageCmd: // console
+                            {
+                               _actionQueue.Add(delegate { response.WriteLine(Pages.GetConsolePage()); });
+                                break;
+                            }
+                            case GameDataPageCmd: // game data
+                            {
+                                _actionQueue.Add(delegate { response.WriteLine(Pages.GetGameDataPage()); });
+                                break;
+                            }
+                            case BugReportPageCmd: // bug report
+                            {
+                                _actionQueue.Add(delegate { response.WriteLine(Pages.GetBugReportPage()); });
+                                break;
+                            }
+                            default: // main
+                                _actionQueue.Add(delegate { response.WriteLine(Pages.GetMainPage()); });
+                                break;
+                        }
+                    }
+
+                    _actionQueue.Add(delegate
+                    {
+                        response.WriteLine("</html>");
+                        response.Close();
+                    });
+                }
             }
             catch (Exception ex)
             {
