@@ -28,6 +28,7 @@ namespace Assets.Scripts.WebServer
                 {
                     LogMessage.Log("[Web Server] Http listener isn't supported", LogMessage.LogType.Error);
                     Destroy(gameObject);
+                    return;
                 }
 
                 var ip = UnityEngine.Network.player.ipAddress;
@@ -39,8 +40,8 @@ namespace Assets.Scripts.WebServer
 
                 LogMessage.Log("[Web Server] Server started on: " + webPage, LogMessage.LogType.Debug);
 
-                _listener.BeginGetContext(HttpAsyncCallbackHandler, _listener);
                 IsRunning = true;
+                _listener.BeginGetContext(HttpAsyncCallbackHandler, _listener);
             }
             catch (Exception ex)
             {
