@@ -472,6 +472,7 @@ namespace Assets.Scripts.WebServer
             screenshot.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 
             byte[] imageBytes = screenshot.EncodeToPNG();
+            Destroy(screenshot);
 
             foreach (KeyValuePair<string, string> data in GetGameDataSnapshot())
             {
