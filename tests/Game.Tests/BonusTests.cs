@@ -9,6 +9,7 @@ using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
+using Google.ProtocolBuffers.Serialization;
 using ProtocolBuffers.Data;
 using UnityEngine;
 using UnityEngine.UI;
@@ -147,6 +148,7 @@ public class BonusTests
             Assert.True(game.RunUntilLogged("reason: DAILYBONUS"));
 
             Assert.Null(game.Press("DailyBonusDialog.OnCollcetPress"));
+            Assert.False(daily.CollectButton.GetComponent<Button>().interactable);
             game.RunFor(1.5f);
             Assert.Null(game.Find<DailyBonusDialog>());
             MiniGameDialog mini = game.Find<MiniGameDialog>();
@@ -174,6 +176,23 @@ public class BonusTests
             Assert.Null(game.Press("TomorrowBonusDialog.OnPlayPress"));
             game.RunFor(0.3f);
             Assert.Null(game.Find<TomorrowBonusDialog>());
+
+            // With a prize under every button (nine prizes) the last pick ends the game.
+            game.CloseDialogs();
+            GameData.Builder data = GenericSingleton<GameProperties>.Instance.GameData.ToBuilder();
+            JsonFormatReader.CreateInstance("{\"bonus\": {\"dailyBonusPrize\": [1, 2, 3]}}").Merge(data);
+            GenericSingleton<GameProperties>.Instance.GameData = data.Build();
+            DialogManager.Instance.ShowNewDialog(new MiniGameOpenDialogPayload(DialogPriority.Normal));
+            game.RunFor(0.3f);
+            mini = game.Find<MiniGameDialog>();
+            foreach (Button item in mini.Items)
+            {
+                item.onClick.Invoke();
+            }
+            Assert.Equal(Bonus.DailyBonusPrizeList.Sum(), Users.User.NextDailyBonusAmount);
+            game.RunFor(1.5f);
+            Assert.Null(game.Find<MiniGameDialog>());
+            Assert.NotNull(game.Find<TomorrowBonusDialog>());
         }
     }
 

@@ -14,8 +14,9 @@ using UnityEngine.UI;
 namespace Assets.Dialogs.BonusMiniGame.Scripts
 {
     /// <summary>
-    /// Pick-a-prize grid: each button hides a prize or a collect slot (-1). Picking a collect slot
-    /// ends the game, and the running total becomes tomorrow's daily bonus.
+    /// Pick-a-prize grid: each button hides a prize or a collect slot (-1). Picking a collect slot,
+    /// or the last prize when no collect slot is left, ends the game, and the running total becomes
+    /// tomorrow's daily bonus.
     /// </summary>
     public class MiniGameDialog : BaseDialog
     {
@@ -98,6 +99,11 @@ namespace Assets.Dialogs.BonusMiniGame.Scripts
                 else
                 {
                     AddTotalWon(value);
+                    // With a prize under every button there is no collect slot to end the game.
+                    if (_prizeList.Count == 0)
+                    {
+                        ShowRemaining();
+                    }
                 }
             }
         }

@@ -81,6 +81,8 @@ namespace Assets.Dialogs.DailyBonusDialog.Scripts
             GameManager.Instance.Sound.PlaySound(SoundManager.SoundType.CollectBonus);
             GameManager.Instance.Effects.ShowCoinsToBar(CollectButton.transform);
             UserDataManager.Instance.SyncUserMoney();
+            // Disabled so that a second tap cannot queue the mini-game and dismiss again.
+            CollectButton.GetComponent<Button>().interactable = false;
 
             // After a one-second delay the mini-game dialog is queued and only then is this dialog
             // dismissed.
