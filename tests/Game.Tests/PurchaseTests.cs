@@ -8,11 +8,15 @@ using Assets.Dialogs.PurchaseDialog.Scripts;
 using Assets.Dialogs.SpecialOfferDialog.Scripts;
 using Assets.Dialogs.SpecialOfferTripleDialog.Scripts;
 using Assets.Dialogs.TripleOfferSaleDialog.Scripts;
+using Assets.Infrastructure.cyreno.Unity.Infrastructure.Purchasing.DataObjects;
 using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
+using Assets.Scripts.MessengerPayloads;
 using Assets.Scripts.Network;
+using BRIRENEX.Common.Core;
+using BRIRENEX.Common.Messaging;
 using cyreno.Unity.Infrastructure.Purchasing.Engines.GooglePlay;
 using ProtocolBuffers.Data;
 using UnityEngine;
@@ -151,7 +155,13 @@ public class PurchaseTests
         using (GameTestHost game = Started())
         {
             CloseDialogs(game);
-            OpenStore(game);
+            // A first list longer than the six buttons fills them all and ends the wait.
+            Assert.Null(game.Press("TopBarManager.OnBuyPress"));
+            List<InAppProduct> products = Enumerable.Range(0, 7).Select(i => new InAppProduct { MarketId = "package_" + i, Price = 1.99f, Coins = 1000 }).ToList();
+            Singleton<IMessenger, Messenger>.Default.Publish(new BillingProductListUpdatedPayload(new PurchasePackagesObj { Regular = new Regular { InAppProducts = products } }));
+            Assert.Equal("$1.99", game.Text(Store + "package5 (package_5)/PriceText"));
+            Assert.Equal(string.Empty, game.Find<PurchaseDialog>().InfoText.text);
+            Assert.True(Host.RunUntil(() => game.Text(Store + "package0 (rookie_credit_package)/PriceText") == "$1.99", 5f));
             game.Find<PurchaseDialog>().DismissDialog();
             game.RunFor(0.5f);
             Assert.NotNull(game.Find<SpecialOfferDialog>());

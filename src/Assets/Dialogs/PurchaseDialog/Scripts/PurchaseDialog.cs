@@ -122,13 +122,13 @@ namespace Assets.Dialogs.PurchaseDialog.Scripts
                 }
                 
     
-                for (int i = 0; i < packages.Regular.InAppProducts.Count; i++)
+                for (int i = 0; i < packages.Regular.InAppProducts.Count && i < _purchaseButtons.Length; i++)
                 {
                     var package = packages.Regular.InAppProducts[i];
                     if (_purchaseButtons[i] != null)
                     {
                         // Buttons are filled by index, product i going to the i-th button found in
-                        // Awake.
+                        // Awake; products past the last button are not shown.
                         _purchaseButtons[i].Name = $"package{i} ({package.MarketId})";
                         _purchaseButtons[i].UpdatePackageData(package.Price, package.Coins, package.SaleCoins, package.MarketId);
                         _purchaseButtons[i].Enable();

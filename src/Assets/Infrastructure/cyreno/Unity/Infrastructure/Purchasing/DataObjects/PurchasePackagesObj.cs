@@ -316,11 +316,14 @@ namespace Assets.Infrastructure.cyreno.Unity.Infrastructure.Purchasing.DataObjec
             sb.AppendLine("[Special]");
             sb.AppendLine("Title: " + Title);
             sb.AppendLine("ImageUrl: " + ImageUrl);
-            // The items line is written only when the list has entries. A null list prints just
+            // The items are written only when the list has entries. A null list prints just
             // the title and image url.
             if (!SpecialInAppProducts.IsNullOrEmpty())
             {
-                sb.AppendLine(SpecialInAppProducts.ToString());
+                foreach (var specialInAppProduct in SpecialInAppProducts)
+                {
+                    sb.AppendLine(specialInAppProduct.ToString());
+                }
             }
 
             return sb.ToString();
