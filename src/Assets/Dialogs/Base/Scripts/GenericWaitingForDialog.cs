@@ -52,11 +52,12 @@ namespace Assets.Dialogs.Base.Scripts
         }
 
         /// <summary>
-        /// Destroying the timer's GameObject keeps its callback from dismissing a dialog that is
-        /// already gone.
+        /// Destroying the timer's GameObject and unsubscribing keep the callbacks from dismissing
+        /// a dialog that is already gone.
         /// </summary>
         protected void OnDestroy()
         {
+            Singleton<IMessenger, Messenger>.Default.Unsubscribe<CloseGenericWaitingForPayload>(CloseDialog);
             if (_timer != null)
             {
                 _timer.gameObject.Destroy();

@@ -23,8 +23,7 @@ namespace BRIRENEX.Common.Messaging
 
         /// <summary>
         /// The filter, when given, is asked for each payload. Unless keepAlive, the bus does not keep
-        /// its subscriber alive: a subscription whose target is a destroyed Unity object is dropped
-        /// (callers such as the waiting dialog never unsubscribe).
+        /// its subscriber alive: a subscription whose target is a destroyed Unity object is dropped.
         /// </summary>
         public void Subscribe<T>(Action<T> callback, Predicate<T> filter = null, bool keepAlive = false)
         {
