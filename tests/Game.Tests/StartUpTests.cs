@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Infra;
+using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Managers;
+using UnityEngine;
 using Xunit;
 
 public class StartUpTests
@@ -26,6 +28,21 @@ public class StartUpTests
             Assert.DoesNotContain("Login response received from server", game.Log);
             Assert.Equal(DateTime.MinValue, NetworkConnection.CurrentServerTime);
             AssertFirstMachineOpen(game);
+        }
+    }
+
+    [Fact]
+    public void ADialogManagerPlacedInTheSceneShowsTheStartingDialog()
+    {
+        using (GameTestHost game = GameTestHost.Start(prepare: () =>
+        {
+            GameObject placed = new GameObject("DialogManager");
+            placed.AddComponent<RectTransform>();
+            placed.AddComponent<DialogManager>();
+        }))
+        {
+            game.RunFor(0.5f);
+            Assert.True(DialogManager.Instance.IsDisplayingDialog());
         }
     }
 

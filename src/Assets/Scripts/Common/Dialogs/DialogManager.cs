@@ -136,6 +136,8 @@ namespace Assets.Scripts.Common.Dialogs
             if (_instance == null)
             {
                 _instance = this;
+                // A manager placed in the scene gets the canvas group that CreateDialogManager adds.
+                _dialogCanvasGroup = GetComponent<CanvasGroup>() != null ? GetComponent<CanvasGroup>() : gameObject.AddComponent<CanvasGroup>();
             }
             else if (this != _instance)
             {
@@ -314,6 +316,12 @@ namespace Assets.Scripts.Common.Dialogs
                 string dialogName = this._displayedDialogPayload.DialogPrefabName;
 
                 GameObject nextDialog = this.InternalInstantiateDialog(dialogName);
+                if (nextDialog == null)
+                {
+                    this.BackgroundDarkener.SetActive(false);
+                    _displayedDialogPayload = null;
+                    return;
+                }
 
                 // The prefab root must carry a BaseDialog component.
                 this._currentDisplayedDialog = nextDialog.GetComponent<BaseDialog>();
