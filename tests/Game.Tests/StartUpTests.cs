@@ -28,6 +28,18 @@ public class StartUpTests
             Assert.DoesNotContain("Login response received from server", game.Log);
             Assert.Equal(DateTime.MinValue, NetworkConnection.CurrentServerTime);
             AssertFirstMachineOpen(game);
+
+            // A left pivot centred vertically: the right edge is at 1000 of 1280, 268 short of it
+            // less the padding, which limits the growth to 1.268.
+            CanvasElementScaler scaler = game.Find<CanvasElementScaler>();
+            RectTransform element = (RectTransform)scaler.transform;
+            element.anchorMin = Vector2.zero;
+            element.anchoredPosition = Vector2.zero;
+            element.sizeDelta = new Vector2(1000f, 300f);
+            element.pivot = new Vector2(0f, 0.5f);
+            scaler.TopBar.sizeDelta = new Vector2(1280f, 100f);
+            scaler.ApplyScale();
+            Assert.Equal(1.268f, element.localScale.x, 3);
         }
     }
 

@@ -39,7 +39,7 @@ namespace Assets.Scripts
                 SizeOfCanvas = new Vector2(SizeOfCanvas.x, xxx);
             }
 
-            float posX = SizeOfCanvas.x * rectTransform.anchorMin.x + rectTransform.sizeDelta.x * (1 - rectTransform.pivot.y) + rectTransform.anchoredPosition.x;
+            float posX = SizeOfCanvas.x * rectTransform.anchorMin.x + rectTransform.sizeDelta.x * (1 - rectTransform.pivot.x) + rectTransform.anchoredPosition.x;
             float posY = (SizeOfCanvas.y * rectTransform.anchorMin.y + rectTransform.sizeDelta.y * (1 - rectTransform.pivot.y) + rectTransform.anchoredPosition.y);
 
             Vector2 remintDistanceTopRight = new Vector2(SizeOfCanvas.x - posX - PaddingFromRight,
