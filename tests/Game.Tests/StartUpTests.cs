@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Managers;
+using ProtocolBuffers.Data;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +42,15 @@ public class StartUpTests
             scaler.TopBar.sizeDelta = new Vector2(1280f, 100f);
             scaler.ApplyScale();
             Assert.Equal(1.268f, element.localScale.x, 3);
+
+            // The shared blank sprite failed to load: the machine's own "B" and "JP" come after it.
+            MachinesManager machines = GenericSingleton<MachinesManager>.Instance;
+            MachineData first = machines.Machines[0];
+            List<Sprite> symbols = machines.MachineView[first.Id].Symbols;
+            symbols[symbols.FindIndex(sprite => sprite.name == "#")] = null;
+            machines.UpdateMachinesData(GenericSingleton<GameProperties>.Instance.GameData);
+            Assert.Contains(first, machines.Machines);
+            Assert.Equal("JP", machines.MachineView[first.Id].GetSymbolSprite("JP").name);
         }
     }
 

@@ -16,7 +16,7 @@ namespace Assets.Scripts
         {
             foreach (var symbol in Symbols)
             {
-                if (symbol.name == symbolName)
+                if (symbol != null && symbol.name == symbolName)
                 {
                     return symbol;
                 }

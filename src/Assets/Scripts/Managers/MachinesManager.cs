@@ -250,7 +250,7 @@ namespace Assets.Scripts.Managers
 
                 // Symbol names must match sprite names exactly, including the shared "#", "B" and
                 // jackpot sprites.
-                if(symbolsSprites.FirstOrDefault(s => s.name == symbol.Name) == null)
+                if(symbolsSprites.FirstOrDefault(s => s != null && s.name == symbol.Name) == null)
                 {
                     throw new Exception(String.Format("Machine[{0}]: Could not find visual data for symbol {1}", machine.Name, symbol.Name));
                 }
