@@ -30,6 +30,9 @@ public class AdminSettingsTests
             Host.RunFor(1.5f, 0.05f);
             Assert.InRange(int.Parse(fps.text.Substring(5)), 19, 20);
             Assert.Equal(Color.red, fps.color);
+            ColorBlock colors = game.GameManager.MainCanvas.transform.Find("HIDE").GetComponent<Button>().colors;
+            Assert.Equal(Color.grey, colors.normalColor);
+            Assert.Equal(1f, colors.colorMultiplier);
 
             int syncs = SyncRequests(game);
             Assert.Null(game.Scene.Click(Admin));

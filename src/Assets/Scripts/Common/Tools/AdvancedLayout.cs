@@ -127,7 +127,8 @@ namespace Assets.Scripts.Common.Tools
                 normalColor = Color.grey,
                 highlightedColor = Color.grey,
                 disabledColor = Color.black,
-                pressedColor = Color.white
+                pressedColor = Color.white,
+                colorMultiplier = 1f
             };
 
             // default(Color) is transparent black (0,0,0,0) and stands for "not given", so that
@@ -141,6 +142,8 @@ namespace Assets.Scripts.Common.Tools
             {
                 colorBlock.highlightedColor = highlightedColor;
             }
+
+            button.colors = colorBlock;
 
             // A 50x50 minimum keeps a parent layout group from shrinking the button to nothing.
             LayoutElement layoutElement = newObj.AddComponent<LayoutElement>();
