@@ -153,8 +153,7 @@ namespace Assets.Scripts.Common.Tools
             newObj.AddComponent<HorizontalLayoutGroup>();
 
             // The button itself is passed as the parent, so the label never depends on the stack.
-            // Button labels never use best fit.
-            CreateTextObject(labelText, newObj, TextAnchor.MiddleCenter, null, 30, false);
+            CreateTextObject(labelText, newObj, TextAnchor.MiddleCenter, null, 30, bestFitLabel);
 
             if (parentObj == null)
             {
