@@ -43,6 +43,12 @@ public class SettingsQuitHighscoreTests
             Assert.Null(game.Press("SettingsDialog.OnSoundPress"));
             Assert.True(GenericSingleton<LocalSettingsManager>.Instance.LocalData.IsSoundOn);
             Assert.True(settings.SoundOn.activeSelf && !settings.SoundOff.activeSelf);
+            sound.PlaySound(SoundManager.SoundType.BigWin);
+            sound.StopSound(SoundManager.SoundType.BigWin, 0.3f);
+            game.RunFor(0.1f);
+            sound.PlaySound(SoundManager.SoundType.GenericClick);
+            game.RunFor(0.3f);
+            Assert.DoesNotContain(sound.GetComponentsInChildren<AudioSource>(), source => source.isPlaying && source.clip.name == "BigWin");
 
             Assert.Null(game.Press("SettingsDialog.OnRateUsPress"));
             Assert.Null(game.Press("SettingsDialog.OnTermsPress"));

@@ -114,8 +114,11 @@ namespace Assets.Scripts.Managers
             {
                 return;
             }
-            // Playing any sound cancels the pending fade.
-            _isFadingOut = false;
+            // Playing the fading sound again cancels its pending fade.
+            if (soundType == _currentSoundType)
+            {
+                _isFadingOut = false;
+            }
             _soundsDictionary[soundType].volume = 1f;
             _soundsDictionary[soundType].Play();
         }
