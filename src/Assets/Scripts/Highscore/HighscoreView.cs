@@ -82,6 +82,7 @@ namespace Assets.Scripts.Highscore
             // what is on screen.
             prevValue = currentValue;
             this.newValue = (float)newValue;
+            animTimer = 0;
             
             if (newValue > currentValue)
             {
