@@ -32,6 +32,11 @@ namespace Assets.Scripts.Highscore
             }
 		}
 
+		void OnDestroy()
+		{
+		    Events.Events.onHighscoreUpdate -= this.HandleHighscoreUpdate;
+		}
+
 	    private void HandleHighscoreUpdate(double newValue)
 	    {
 	        this.currentView.UpdateValue(newValue);
