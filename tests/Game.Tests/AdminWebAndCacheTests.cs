@@ -1,5 +1,7 @@
 using System;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Assets.Scripts.Infra;
 using Assets.Scripts.Managers;
@@ -70,6 +72,20 @@ public class AdminWebAndCacheTests
             CacheRequestHandler.HandleCacheRequest(Cache.Types.Action.MOD, "probe", -10, 0, value => answer = value);
             Host.RunUntil(() => answer != null, 5f);
             Assert.Equal("-2", answer);
+
+            // A server that does not answer: the request times out and still calls back, with null.
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            LocalSettingsManager settings = GenericSingleton<LocalSettingsManager>.Instance;
+            settings.LocalData.RemoteServerAddress = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/VegasSlots/";
+            settings.Save();
+            bool called = false;
+            CacheRequestHandler.HandleCacheRequest(Cache.Types.Action.GET, "probe", string.Empty, 0, value => called = value == null);
+            Host.WaitForRequests = false;
+            bool calledBack = Host.RunUntil(() => called, 25f);
+            Host.WaitForRequests = true;
+            silent.Stop();
+            Assert.True(calledBack);
         }
     }
 

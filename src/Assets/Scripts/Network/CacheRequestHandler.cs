@@ -50,6 +50,11 @@ namespace Assets.Scripts.Network
             MakeDataRequest<Cache, Cache>(url, cache).Then((result) =>
             {
                 CacheResponseHandler.HandleCacheResponse(result, callbackAction);
+            }).Catch(exception =>
+            {
+                // A failed request (network error, timeout or bad reply) still calls back, with null.
+                if (callbackAction != null)
+                    callbackAction(null);
             });
         }
 
