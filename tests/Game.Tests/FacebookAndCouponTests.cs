@@ -85,6 +85,10 @@ public class FacebookAndCouponTests
             Sprite picture = GenericSingleton<FacebookHelper>.Instance.ProfilePicture;
             Assert.NotNull(picture);
             Assert.Same(picture, game.GameManager.Tournament.CurrentTournament.TournamentData.CurrentUser.Picture);
+            // A picture of another size is shown whole.
+            GenericSingleton<FacebookHelper>.Instance.GetUserProfilePicture(FacebookPictureType.Small);
+            Sprite small = GenericSingleton<FacebookHelper>.Instance.ProfilePicture;
+            Assert.Equal((small.texture.width, small.texture.height), ((int)small.rect.width, (int)small.rect.height));
 
             // Signing out in the settings makes a guest again, without the picture.
             game.CloseDialogs();

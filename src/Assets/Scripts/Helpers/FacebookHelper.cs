@@ -267,9 +267,9 @@ namespace Assets.Scripts.Helpers
             {
                 try
                 {
-                    // The rect is fixed at 128×128 from the bottom-left, whatever size was
-                    // requested. If creation throws, the sprite stays null.
-                    pictureSprite = Sprite.Create(result.Texture, new Rect(0f, 0f, 128, 128), Vector2.zero);
+                    // The rect is the whole texture, whatever size was requested. If creation
+                    // throws, the sprite stays null.
+                    pictureSprite = Sprite.Create(result.Texture, new Rect(0f, 0f, result.Texture.width, result.Texture.height), Vector2.zero);
                 }
                 catch (Exception ex)
                 {
@@ -342,7 +342,7 @@ namespace Assets.Scripts.Helpers
         private void OnLoginSuccess()
         {
             UserDataManager.Instance.IsGuest = false;
-            // The requested 128×128 matches the rect used in OnProfilePictureResult.
+            // OnProfilePictureResult makes the sprite from the whole picture, whatever its size.
             GetUserProfilePicture(128, 128, CurrentUserId);
             UserDataManager.Instance.OnFacebookLogin();
         }
