@@ -74,6 +74,11 @@ public class SpinPayoutTests
             Assert.Equal(line.LineWinAmount, spin.TotalWon);
 
             Assert.False(Calculate(machine, "B", "JP", "B", "B", "JP", "B", "B", "W", "B").IsJackpotWin);
+
+            // A spin rolls for the jackpot once, at the odds of its bet step (1 in 60 at the first).
+            UnityEngine.Random.InitState(1);
+            var generator = new SpinResultGenerator(machine);
+            Assert.InRange(Enumerable.Range(0, 600).Count(n => generator.CreateSpinResult(0, 0).CalculateWinnings(machine).IsJackpotWin), 3, 25);
         }
     }
 

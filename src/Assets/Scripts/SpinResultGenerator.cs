@@ -21,6 +21,8 @@ namespace Assets.Scripts
         {
             var spinData = new SpinData();
             var adminAvailable = GameManager.Instance.AdminSettings!= null;
+            // One jackpot roll a spin: a hit puts "JP" on every reel.
+            var isJackpotWin = IsJackpotWin(betStep);
 
             for (int i = 0; i < _machineData.ReelSetsList[reelset].VirtualReelsCount; i++)
             {
@@ -30,7 +32,7 @@ namespace Assets.Scripts
                 var reelSymbols = _machineData.ReelSetsList[reelset].VirtualReelsList[i].SymbolsList;
                 var physicalSymbols = _machineData.ReelSetsList[reelset].PhysicalReelsList[i].SymbolsList.ToArray();
 
-                if (IsJackpotWin(betStep))
+                if (isJackpotWin)
                 {
                     middleRowCell = GetCellResultByName(physicalSymbols, "JP", out middleRowSymbolIndex);
                 }
