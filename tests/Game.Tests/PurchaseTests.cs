@@ -9,6 +9,7 @@ using Assets.Dialogs.SpecialOfferDialog.Scripts;
 using Assets.Dialogs.SpecialOfferTripleDialog.Scripts;
 using Assets.Dialogs.TripleOfferSaleDialog.Scripts;
 using Assets.Infrastructure.cyreno.Unity.Infrastructure.Purchasing.DataObjects;
+using Assets.Scripts;
 using Assets.Scripts.Common.Dialogs;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Infra;
@@ -51,6 +52,10 @@ public class PurchaseTests
             Assert.Contains("packageId: \"player_credit_package\"", bundle);
             Assert.Contains("price: 499", bundle);
             Assert.Contains("isSpecialOffer: false", bundle);
+
+            // Windows Phone has no packages list: its address is empty, as its store address is.
+            Host.Platform = RuntimePlatform.WP8Player;
+            Assert.Equal(string.Empty, UrlContainer.GetPackagesJsonUrl());
         }
     }
 

@@ -45,6 +45,9 @@ namespace Assets.Scripts
             },
             {
                 Platform.IOS, IosPackagesJsonUrl
+            },
+            {
+                Platform.WP8Player, string.Empty
             }
         };
 
