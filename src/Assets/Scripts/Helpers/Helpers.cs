@@ -47,9 +47,9 @@ namespace Assets.Scripts.Helpers
             var builder = new StringBuilder();
             for (var i = 0; i < size; i++)
             {
-                // Maps Random.value onto character codes from 65. For example, 0.5 gives 26*0.5+65
-                // = 78, 'N'.
-                char ch = Convert.ToChar(Convert.ToInt32(Math.Floor(26*UnityEngine.Random.value + 65)));
+                // Maps Random.value onto character codes from 65 to 90. For example, 0.5 gives
+                // 26*0.5+65 = 78, 'N'; 1.0 gives 'Z'.
+                char ch = Convert.ToChar(Convert.ToInt32(Math.Min(Math.Floor(26*UnityEngine.Random.value + 65), 90)));
                 builder.Append(ch);
             }
 
@@ -184,9 +184,10 @@ namespace Assets.Scripts.Helpers
 
         public static string GetNumberdText(int number, bool caps = false)
         {
-            // Only exactly 1, 2 and 3 change the suffix. Every other value keeps "th".
+            // A last digit of 1, 2 or 3 changes the suffix, except after a tens digit of 1 (11th,
+            // 12th, 13th). Every other value keeps "th".
             var text = number.ToString() + "th";
-            switch (number)
+            switch (number % 100 >= 11 && number % 100 <= 13 ? 0 : number % 10)
             {
                 case 1:
                     text = number.ToString() + "st";
