@@ -223,9 +223,9 @@ namespace Assets.Scripts.Managers
 		public void OnAutoSpinButtonPress()
 		{
 			LogMessage.Log(string.Format("{0}: AutoSpin click", name), LogMessage.LogType.Info);
-			// Ignored while the spin button is held. When credits are short, CanSpin has already
-			// opened an offer.
-			if (_isSpinButtonDown || !CanSpin())
+			// Ignored while the spin button is held. Turning auto-spin off is always allowed; when
+			// credits are short for turning it on, CanSpin has already opened an offer.
+			if (_isSpinButtonDown || (!_isAutoSpin && !CanSpin()))
 			{
 				return;
 			}
