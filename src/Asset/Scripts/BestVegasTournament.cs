@@ -644,10 +644,9 @@ namespace Asset.Scripts
             TournamentData data = _gameProperties.GameData.Tournament;
             IList<MachineData> machinesList = GenericSingleton<MachinesManager>.Instance.Machines;
 
-            float rnd = UnityEngine.Random.value;
             // Each tick adds bots with probability TournamentAddedBotsChance; 0.3 means roughly 3
             // ticks in 10.
-            if (rnd > data.TournamentAddedBotsChance)
+            if (UnityEngine.Random.value > data.TournamentAddedBotsChance)
             {
                 return;
             }
@@ -669,7 +668,7 @@ namespace Asset.Scripts
                     Points = 0,
                     Position = usersList.Count + 1,
                     Wins = 0,
-                    SpinInterval = UnityEngine.Random.Range(0f, (float)data.TournamentLargestMinSpinInterval), // Random in seconds
+                    SpinInterval = UnityEngine.Random.Range(0f, data.TournamentLargestMinSpinInterval), // Random in seconds
                     Picture = _botAvatars[UnityEngine.Random.Range(0, _botAvatars.Length)],
                     Machine = fakeMachine,
                     LastBetTime = Helpers.GetCurrentTime(),
@@ -716,16 +715,16 @@ namespace Asset.Scripts
 
                 // GetFakeUserBet returns the bet amount from betSteps, not an index, and it is
                 // used as an amount below.
-                int betStepIndex = GetFakeUserBet(user, betSteps, data.TournamentBotsThreshold, TournamentData.BetMax);
+                int betAmount = GetFakeUserBet(user, betSteps, data.TournamentBotsThreshold, TournamentData.BetMax);
                 int reelIndex = 0;
                 // The fallback step may exceed the balance, so this check is still needed.
-                if (betStepIndex > user.Balance)
+                if (betAmount > user.Balance)
                 {
                     continue;
                 }
 
                 user.LastBetTime = Helpers.GetCurrentTime();
-                user.Balance -= betStepIndex;
+                user.Balance -= betAmount;
 
                 // Only the first reel set is used for bot outcomes.
                 ReelSetData reelSet = user.Machine.ReelSetsList[reelIndex];
@@ -737,7 +736,7 @@ namespace Asset.Scripts
                     long winAmount = (long)reelSet.WinAmountList[winTableIndex];
                     // The table win is per credit. A bet of 50 with credit value 10 is 5 credits,
                     // so a table win of 20 gives 100.
-                    int numberOfCredits = betStepIndex / user.Machine.CreditValue;
+                    int numberOfCredits = betAmount / user.Machine.CreditValue;
                     long totalWinAmount = winAmount * numberOfCredits;
 
                     if (totalWinAmount > 0)
@@ -752,7 +751,7 @@ namespace Asset.Scripts
             }
         }
 
-        // Return index of bet in array  betSteps
+        // Returns the bet amount from betSteps
         private int GetFakeUserBet(LiveTournamentUser user, int[] betSteps, int betThreshold, int maxBet)
         {
             // Picks the highest step that is affordable, under maxBet credits, and leaves at least
@@ -864,12 +863,10 @@ namespace Asset.Scripts
                 TimeSpan.FromSeconds(TournamentInterval * 60)
             );
 
-            TimelinedTimer timer = new TimelinedTimer(new[] {
+            return new TimelinedTimer(new[] {
                 _tournamentTimeline,
                 _waitForTournamentTimeline,
             });
-
-            return timer;
         }
 
         /// <summary>
@@ -998,7 +995,6 @@ namespace Asset.Scripts
             // CurrentUser.
             List<LiveTournamentUser> users = new List<LiveTournamentUser>(TournamentData.Users);
 
-            LiveTournamentUser user;
             // Add current user to list 
             if (TournamentData.CurrentUser.Id == GenericSingleton<UserDataManager>.Instance.User.Uid)
             {
@@ -1010,7 +1006,7 @@ namespace Asset.Scripts
             {
                 // The stored CurrentUser isn't this player, so a zero-score placeholder takes its
                 // place in the ranking.
-                user = new LiveTournamentUser()
+                users.Add(new LiveTournamentUser()
                 {
                     Balance = 0,
                     Id = GenericSingleton<UserDataManager>.Instance.User.Uid,
@@ -1019,8 +1015,7 @@ namespace Asset.Scripts
                     Position = TournamentData.Users.Length + 1,
                     Picture = GenericSingleton<UserDataManager>.Instance.UserProfilePicture,
                     Wins = 0
-                };
-                users.Add(user);
+                });
             }
             // Uses LiveTournamentUser's default ordering; positions are then renumbered 1..n in
             // that order.
@@ -1323,8 +1318,7 @@ namespace Asset.Scripts
                 return;
             }
 
-            bool isPossibleToEnterTournament = IsPossibleToEnterTournament(snapshot, currentTime, TimeSpan.FromMinutes(TournamentDuration));
-            if (isPossibleToEnterTournament)
+            if (IsPossibleToEnterTournament(snapshot, currentTime, TimeSpan.FromMinutes(TournamentDuration)))
             {
                 ContinueTournamentFromSnapshot(snapshot, currentTime);
             }
@@ -1365,8 +1359,7 @@ namespace Asset.Scripts
                 return;
             }
 
-            bool hasUserPlayedTournament = HasUserPlayedTournament(snapshot, e.StartedAt);
-            if (hasUserPlayedTournament)
+            if (HasUserPlayedTournament(snapshot, e.StartedAt))
             {
                 ContinueWaitTimelineAndFakePreviousTournamentEnd(snapshot);
             }

@@ -34,8 +34,8 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			foreach (TimerTimeline timeline in timelines) {
 				// Removing before adding keeps one handler per instance, even when the same
 				// instance is listed twice.
-				timeline.Started -= OnTimerStarted;
-				timeline.Started += OnTimerStarted;
+				timeline.Started -= OnTimelineStarted;
+				timeline.Started += OnTimelineStarted;
 				timeline.Ended -= OnTimelineEnded;
 				timeline.Ended += OnTimelineEnded;
 				timeline.Continued -= OnTimelineContinued;
@@ -76,7 +76,7 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			_currentTimeline.Start(DateTime.Now, e.SpareLast);
 		}
 
-		private void OnTimerStarted(object sender, TimelineStartedEventArgs e) {
+		private void OnTimelineStarted(object sender, TimelineStartedEventArgs e) {
 			OnTimelineStarted(e);
 		}
 
@@ -94,8 +94,8 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			_currentTimeline = _currentTimelineNode.Value;
 		}
 
-		private void SetToTimeline(TimerTimelineNode timeline) {
-			_currentTimelineNode = timeline;
+		private void SetToTimeline(TimerTimelineNode node) {
+			_currentTimelineNode = node;
 			_currentTimeline = _currentTimelineNode.Value;
 		}
 
@@ -139,8 +139,8 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			// ContinueTimer walks the elapsed time from the first phase, so the phases before this
 			// one count as elapsed too.
 			float before = 0;
-			for (TimerTimelineNode first = _timelinesTree.FirstNode; first != node; first = first.Next) {
-				before += first.Value.DurationMilliseconds;
+			for (TimerTimelineNode current = _timelinesTree.FirstNode; current != node; current = current.Next) {
+				before += current.Value.DurationMilliseconds;
 			}
 			if (!_wasStarted) {
 				// Backdated by the offset in milliseconds, so catch-up counts the part of the
@@ -185,11 +185,9 @@ namespace cyreno.Unity.Infrastructure.Timers {
 			if (_currentTimeline == null) {
 				throw new InvalidOperationException("Can't continue timer. Timeline not initialized");
 			}
-			DateTime now = DateTime.Now;
 			// Measured from the first start, not from the suspend, so the paused time counts as
 			// elapsed.
-			TimeSpan left = now - _timerStartTime;
-			double leftLasted = left.TotalMilliseconds;
+			double leftLasted = (DateTime.Now - _timerStartTime).TotalMilliseconds;
 			ResetToFirstTimeline();
 			// Whole phases are subtracted until the remainder is not positive, which skips any
 			// number of full loops. For durations 1000, 2000 and 500 with 3200 ms elapsed: 2200,
