@@ -41,8 +41,7 @@ namespace Assets.Dialogs.BonusRewardsDialog.Scripts
         {
             GameManager.Instance.Sound.PlaySound(SoundManager.SoundType.GenericClick);
 
-            var moneySyncManager = GenericSingleton<MoneySyncManager>.Instance;
-            moneySyncManager.AddBalance(BonusAmount);
+            GenericSingleton<MoneySyncManager>.Instance.AddBalance(BonusAmount);
             GenericSingleton<AppSessionProperties>.Instance.SessionBonusCollectedSum += BonusAmount;
 
             GenericSingleton<UserDataManager>.Instance.Sync();

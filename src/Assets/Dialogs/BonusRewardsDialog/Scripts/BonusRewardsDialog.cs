@@ -41,9 +41,9 @@ namespace Assets.Dialogs.BonusRewardsDialog.Scripts
         /// </summary>
         private void CheckUserLike(string serverResponseValue)
         {
-            bool didShowBonus = PlayerPrefs.HasKey("UserLikedUs");
+            bool hasCollectedLikeBonus = PlayerPrefs.HasKey("UserLikedUs");
 
-            if (serverResponseValue.IsNullOrEmpty() || !didShowBonus)
+            if (serverResponseValue.IsNullOrEmpty() || !hasCollectedLikeBonus)
             {
                 GenericSingleton<FacebookHelper>.Instance.UserLikedUs(ShowLikeBonus);
             }

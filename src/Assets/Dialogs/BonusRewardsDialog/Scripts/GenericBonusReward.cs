@@ -30,12 +30,12 @@ namespace Assets.Dialogs.BonusRewardsDialog.Scripts
             if ((!_appFocusStatus) && (currentFocusStatus))
             {
                 _backFromFacebookPage = true;
-                GenericSingleton<FacebookHelper>.Instance.UserLikedUs(ShowLikeBonus);
+                GenericSingleton<FacebookHelper>.Instance.UserLikedUs(CollectLikeBonus);
             }
             _appFocusStatus = currentFocusStatus;
         }
 
-        private void ShowLikeBonus(bool like)
+        private void CollectLikeBonus(bool like)
         {
             LogMessage.Log("UserLikedUs: " + like, LogMessage.LogType.Debug);
             if (_backFromFacebookPage)
@@ -59,7 +59,7 @@ namespace Assets.Dialogs.BonusRewardsDialog.Scripts
         }
 
         /// <summary>
-        /// Credits nothing itself; ShowLikeBonus calls base.CollectBonus once the like is
+        /// Credits nothing itself; CollectLikeBonus calls base.CollectBonus once the like is
         /// confirmed.
         /// </summary>
         public override void CollectBonus()

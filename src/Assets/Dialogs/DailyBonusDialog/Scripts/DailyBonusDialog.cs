@@ -55,8 +55,7 @@ namespace Assets.Dialogs.DailyBonusDialog.Scripts
 
             // Analytics, the session sum and the balance all use the final amount, including any
             // doubling.
-            var  eventValues = bonusAmount.ToString();
-            AppsFlyerWrapper.TrackEvent("Daily Bonus", eventValues);
+            AppsFlyerWrapper.TrackEvent("Daily Bonus", bonusAmount.ToString());
 
             GenericSingleton<AppSessionProperties>.Instance.SessionBonusCollectedSum += bonusAmount;
             GenericSingleton<AnalyticsManager>.Instance.SendEvent("BonusCollected", 1, true, true, GenericSingleton<AnalyticsManager>.Instance.GetBonusEventData("daily", bonusAmount));

@@ -12,7 +12,7 @@ namespace Assets.Dialogs.FBLoginDialog.Scripts
 {
     public class FBLoginDialog : BaseDialog
     {
-        private const string LestSave = "Last save: ";
+        private const string LastSave = "Last save: ";
         private const string Credits = " credits";
         private const string Level = "Level ";
 

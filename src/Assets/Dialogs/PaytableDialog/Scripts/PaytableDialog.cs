@@ -15,10 +15,9 @@ namespace Assets.Dialogs.PaytableDialog.Scripts
             // and texts with non-numeric names keep their value.
             Text[] texts = GetComponentsInChildren<Text>();
             var currentMachine = GenericSingleton<MachinesManager>.Instance.CurrentMachine;
-            var currentBet = UserDataManager.Instance.CurrentBet;
             // For example, a bet of 500 with a credit value of 50 gives 10 credits per bet, so a
             // combination paying 20 shows 200.
-            var creditsPerBet = currentBet/currentMachine.CreditValue;
+            var creditsPerBet = UserDataManager.Instance.CurrentBet/currentMachine.CreditValue;
 
             foreach (var text in texts)
             {

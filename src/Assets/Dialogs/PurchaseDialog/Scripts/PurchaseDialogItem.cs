@@ -85,7 +85,7 @@ namespace Assets.Dialogs.PurchaseDialog.Scripts
 
             // Cleared first so a reused row keeps no stale "Was" label.
             OldCoinsAmountText.text = string.Empty;
-            PriceText.text = StringFormatHelper.FormatPriceDollar((double) _price);
+            PriceText.text = StringFormatHelper.FormatPriceDollar(_price);
             CoinsAmountText.text = StringFormatHelper.FormatComma(_credits);
 
             // The crossed-out amount shows only when it is below the new one: 100,000 coins with

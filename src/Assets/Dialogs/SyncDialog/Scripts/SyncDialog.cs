@@ -10,7 +10,7 @@ namespace Assets.Dialogs.SyncDialog.Scripts
 {
     public class SyncDialog : BaseDialog
     {
-        private const string LestSave = "Last save: ";
+        private const string LastSave = "Last save: ";
         private const string Credits = " credits";
         private const string Level = "Level ";
 
@@ -37,8 +37,8 @@ namespace Assets.Dialogs.SyncDialog.Scripts
             _serverResponse = _syncPayload.ServerResponse;
 
             var userManager = UserDataManager.Instance;
-            LocalLastSaveText.text = LestSave + Helpers.GetTimePassedString(Helpers.ConvertDateTime(userManager.User.LastUpdateTime));
-            ServerLastSaveText.text = LestSave + Helpers.GetTimePassedString(Helpers.ConvertDateTime(_serverResponse.User.LastUpdateTime));
+            LocalLastSaveText.text = LastSave + Helpers.GetTimePassedString(Helpers.ConvertDateTime(userManager.User.LastUpdateTime));
+            ServerLastSaveText.text = LastSave + Helpers.GetTimePassedString(Helpers.ConvertDateTime(_serverResponse.User.LastUpdateTime));
 
             LocalCreditsText.text = StringFormatHelper.FormatComma(userManager.User.Credits) + Credits;
             ServerCreditsText.text = StringFormatHelper.FormatComma(_serverResponse.User.Credits) + Credits;

@@ -17,10 +17,8 @@ namespace Assets.Dialogs.TomorrowBonusDialog.Scripts
 
         protected void Start()
         {
-            var user = UserDataManager.Instance.User;
-            
             // The second line shows exactly twice this amount.
-            var creditsWon = user.NextDailyBonusAmount;
+            var creditsWon = UserDataManager.Instance.User.NextDailyBonusAmount;
             var doubleTommorow = creditsWon * 2;
 
             // Print it to the screen

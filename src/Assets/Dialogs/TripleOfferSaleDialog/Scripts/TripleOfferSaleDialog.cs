@@ -133,8 +133,7 @@ namespace Assets.Dialogs.TripleOfferSaleDialog.Scripts
                                                         GenericSingleton<AnalyticsManager>.Instance.GetPurchaseEventData(
                                                             GenericSingleton<BillingManager>.Instance.Currency, 
                                                             GenericSingleton<SalesManager>.Instance.OfferDataToInAppProduct(product.ToBuilder())));
-            var dialog = new GenericWaitingForDialogPayload(DialogPriority.High, "PURCHASE");
-            DialogManager.Instance.ShowNewDialog(dialog);
+            DialogManager.Instance.ShowNewDialog(new GenericWaitingForDialogPayload(DialogPriority.High, "PURCHASE"));
 
             // This dialog is dismissed before the purchase starts, leaving only the waiting dialog
             // on screen.
@@ -177,7 +176,7 @@ namespace Assets.Dialogs.TripleOfferSaleDialog.Scripts
 
         private void TimerCallback()
         {
-            LogMessage.Log($"{"Getting packages has timed out after "}{_timer.TimeInterval}{" seconds"}", LogMessage.LogType.Info);
+            LogMessage.Log($"Getting packages has timed out after {_timer.TimeInterval} seconds", LogMessage.LogType.Info);
             InfoText.text = NoConnectionString;
             RejectCallbacks();
         }
