@@ -210,12 +210,10 @@ namespace Assets.Scripts.Analytics
 
 		public Dictionary<string, Object> GetAchievedLevelEventData(int levelBonusAmount)
 		{
-			var eventsDictionary = new Dictionary<string, Object>()
+			return new Dictionary<string, Object>()
 			{
 				{"LevelBonusAmount", levelBonusAmount}
 			};
-
-			return eventsDictionary;
 		}
 
 		#region Purchase
@@ -248,7 +246,7 @@ namespace Assets.Scripts.Analytics
 			if (!NetworkConnection.CheckConnection())
 				return null;
 			
-			var eventsDictionary = new Dictionary<string, Object>()
+			return new Dictionary<string, Object>()
 			{
 				{"Currency", currency},
 				{"PackageName", package.MarketId},
@@ -257,8 +255,6 @@ namespace Assets.Scripts.Analytics
 				{"FTD", GenericSingleton<UserDataManager>.Instance.IsFTD()},
 				{"PurchaseTrigger", PurchaseTriggerString}
 			};
-	
-			return eventsDictionary;
 		}
 		
 		#endregion
@@ -266,7 +262,7 @@ namespace Assets.Scripts.Analytics
 
 		public Dictionary<string, Object> GetTournamentEventData(int rank, long prizeWon, int place, long pot, int bots, long points)
 		{
-			var eventsDictionary = new Dictionary<string, Object>
+			return new Dictionary<string, Object>
 			{
 				{"TournamentPrizeWon", prizeWon},
 				{"TournamentPlace", place},
@@ -277,8 +273,6 @@ namespace Assets.Scripts.Analytics
 				{"TournamentPoints", points},
 				{"TournamentAverageBet", GenericSingleton<TournamentSessionStatistics>.Instance.GetAverageBet(rank)}
 			};
-
-			return eventsDictionary;
 		}
 
 		#endregion
@@ -302,12 +296,10 @@ namespace Assets.Scripts.Analytics
 				}
 			}
 			
-			var eventsDictionary = new Dictionary<string, Object>
+			return new Dictionary<string, Object>
 			{
 				{"JackpotTimeSinceReset", jackpotTimeSinceReset}
 			};
-
-			return eventsDictionary;
 		}
 
 		public Dictionary<string, Object> GetJackpotResetEventData(long jackpotResetAmount, int jackpotResetLevel,
@@ -315,14 +307,12 @@ namespace Assets.Scripts.Analytics
 		{
 			// Reset data always includes JackpotTimeSinceReset from GetJackpotWonEventData, so the
 			// three reset keys must not repeat it.
-			var eventsDictionary = GetJackpotWonEventData().Concat(new Dictionary<string, object>
+			return GetJackpotWonEventData().Concat(new Dictionary<string, object>
 			{
 				{"JackpotResetAmount", jackpotResetAmount},
 				{"JackpotResetLevel", jackpotResetLevel},
 				{"JackpotResetNewAmount", jackpotResetNewAmount}
 			}).ToDictionary(k => k.Key, v => v.Value);
-
-			return eventsDictionary;
 		}
 
 		#endregion
@@ -339,13 +329,11 @@ namespace Assets.Scripts.Analytics
 
 		public Dictionary<string, Object> GetBonusEventData(string bonusType, int bonusAmount)
 		{
-			var eventsDictionary = new Dictionary<string, Object>
+			return new Dictionary<string, Object>
 			{
 				{"BonusType", bonusType},
 				{"BonusAmount", bonusAmount}
 			};
-
-			return eventsDictionary;
 		}
 
 
@@ -455,11 +443,11 @@ namespace Assets.Scripts.Analytics
 			if (eventsDictionary == null)
 				eventsDictionary = GlobalPropertiesFull;
 
-			foreach (var value in eventsDictionary)
+			foreach (var entry in eventsDictionary)
 			{
 				// Each entry goes on its own line as "Key: Value". For example, {Bet: 100} becomes
 				// a newline, then "Bet: 100", then a closing newline.
-				returnString = returnString + Environment.NewLine + string.Format("{0}: {1}", value.Key, value.Value);
+				returnString = returnString + Environment.NewLine + string.Format("{0}: {1}", entry.Key, entry.Value);
 			}
 
 			returnString = returnString + Environment.NewLine; //For better readability when writing many events in a row

@@ -10,10 +10,10 @@ namespace Assets.Scripts.Events
         public static event UpdateHighscore onHighscoreUpdate;
         public static void DispatchUpdateHighscore(double newScore) { if (onHighscoreUpdate != null) onHighscoreUpdate(newScore); }
 
-        public delegate void BetChanged(int betIndex);
+        public delegate void BetChanged(int currentBet);
         public static event BetChanged onBetChanged;
         /// <summary>
-        /// The argument is passed straight through as betIndex.
+        /// The argument is passed straight through as currentBet.
         /// </summary>
         public static void DispatchBetChanged(int currentBet) { if (onBetChanged != null) onBetChanged(currentBet); }
     }

@@ -8,9 +8,8 @@ namespace Assets.Scripts.Extensions
          {
              Rect newRect = new Rect(0, 0, texture.width, texture.height);
              // Vector2.zero sets the pivot at the bottom-left corner; the sprite argument is
-             // overwritten, not used.
-             sprite = Sprite.Create(texture, newRect, Vector2.zero);
-             return sprite;
+             // not used.
+             return Sprite.Create(texture, newRect, Vector2.zero);
          }
     }  
 }

@@ -102,9 +102,9 @@ namespace Assets.Scripts.Managers
       }, GameManager.Instance.MainCanvas.gameObject,
         false);
 
-      var hideAdminValue = _hideAdmin.GetComponent<RectTransform>();
-      hideAdminValue.sizeDelta = new Vector2(100f, 40f);
-      hideAdminValue.anchoredPosition = new Vector2(340f, 100);
+      var hideAdminRect = _hideAdmin.GetComponent<RectTransform>();
+      hideAdminRect.sizeDelta = new Vector2(100f, 40f);
+      hideAdminRect.anchoredPosition = new Vector2(340f, 100);
 
       _adminSwitch = AdvancedLayout.Instance.CreateButtonObject("ADMIN", () =>
       {
@@ -121,8 +121,8 @@ namespace Assets.Scripts.Managers
       }, GameManager.Instance.MainCanvas.gameObject,
         false);
 
-      var adminSwitchValue = _adminSwitch.GetComponent<RectTransform>();
-      adminSwitchValue.anchoredPosition = new Vector2(340f, 0);
+      var adminSwitchRect = _adminSwitch.GetComponent<RectTransform>();
+      adminSwitchRect.anchoredPosition = new Vector2(340f, 0);
     }
 
     /// <summary>
@@ -132,8 +132,8 @@ namespace Assets.Scripts.Managers
     {
       var fpsText = AdvancedLayout.Instance.CreateTextObject("FPS Counter", GameManager.Instance.MainCanvas.gameObject);
 
-      var fpsTextValues = fpsText.GetComponent<RectTransform>();
-      fpsTextValues.anchoredPosition = new Vector2(-340f, -210f);
+      var fpsTextRect = fpsText.GetComponent<RectTransform>();
+      fpsTextRect.anchoredPosition = new Vector2(-340f, -210f);
 
       StartCoroutine(ShowFPS(fpsText));
     }
@@ -177,7 +177,7 @@ namespace Assets.Scripts.Managers
         if (_showFPS) { fpsTextObject.text = "FPS: " + fps; }
 
         fpsTextObject.color = Color.green;
-        if (fps < (int)60.0 / 2 + 5)
+        if (fps < 60 / 2 + 5)
         {
           fpsTextObject.color = Color.yellow;
         }

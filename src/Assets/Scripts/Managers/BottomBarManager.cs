@@ -351,15 +351,15 @@ namespace Assets.Scripts.Managers
 		{
 			// Subscribing here and unsubscribing in OnDisable keeps one handler attached, and only
 			// while the bar is enabled.
-			_creditsCounter.ResultUpdate += _moneyCounter_ResultUpdate;
+			_creditsCounter.ResultUpdate += _creditsCounter_ResultUpdate;
 		}
 
 		protected void OnDisable()
 		{
-			_creditsCounter.ResultUpdate -= _moneyCounter_ResultUpdate;
+			_creditsCounter.ResultUpdate -= _creditsCounter_ResultUpdate;
 		}
 
-		private void _moneyCounter_ResultUpdate(object sender, GenericEventArgs<long> e)
+		private void _creditsCounter_ResultUpdate(object sender, GenericEventArgs<long> e)
 		{
 			_wonCount = e.Argument;
 			// The displayed value is formatted with a threshold of 1000000000.

@@ -49,11 +49,11 @@ namespace Assets.Scripts.Managers
 				return isValid;
 			}
 
-			string[] rwrd = url.Split('&');
+			string[] urlParts = url.Split('&');
 			int rwrdIndex = -1;
-			for (int i = 0; i < rwrd.Length; i++)
+			for (int i = 0; i < urlParts.Length; i++)
 			{
-				if (rwrd[i].Contains("rwrd="))
+				if (urlParts[i].Contains("rwrd="))
 				{
 					rwrdIndex = i;
 					break;
@@ -66,7 +66,7 @@ namespace Assets.Scripts.Managers
 			}
 
 			int reward = 0;
-			string[] rwrdNumberSplit = rwrd[rwrdIndex].Split('=');
+			string[] rwrdNumberSplit = urlParts[rwrdIndex].Split('=');
 			int.TryParse(rwrdNumberSplit[rwrdNumberSplit.Length - 1], out reward);
 			LogMessage.Log(string.Format("Reward value = {0}", reward), LogMessage.LogType.Debug);
 
@@ -86,9 +86,9 @@ namespace Assets.Scripts.Managers
 			// The empty resolution is sent only when both first checks found no URL. Otherwise
 			// each source reports its own link.
 			Promise<Resolution>.All(new[] {initialCheckFB, initialCheckAppoxee})
-				.Then((resolution) =>
+				.Then((resolutions) =>
 				{
-					if (resolution.All(res => string.IsNullOrEmpty(res.url)))
+					if (resolutions.All(res => string.IsNullOrEmpty(res.url)))
 					{
 						OnDeepLinkResolved(new Resolution());
 					}

@@ -37,11 +37,11 @@ namespace Assets.Scripts.Managers
 
 				// Fraction of the count-up elapsed, e.g. 2.5 s of a 5 s interval gives 0.5, so the
 				// text shows the prize halfway between OldPrize and the target.
-				float countingProcess = _currentTimer / _countingTimeInterval;
+				float countingProgress = _currentTimer / _countingTimeInterval;
 
-				if (countingProcess < 1)
+				if (countingProgress < 1)
 				{
-					float newPrize = Mathf.Lerp(_currentJackpot.OldPrize, _targetPrize, countingProcess);
+					float newPrize = Mathf.Lerp(_currentJackpot.OldPrize, _targetPrize, countingProgress);
 					PrizeText.text = StringFormatHelper.FormatComma(newPrize);
 				}
 				else
@@ -58,9 +58,8 @@ namespace Assets.Scripts.Managers
 		{
 			int rank = _currentJackpot.Rank;
 			List<LiveJackpotData> jackpots = GameManager.Instance.Jackpot.Jackpots.Jackpots;
-			long prize = _currentJackpot.Prize;
 
-			PrizeText.text = StringFormatHelper.FormatMoneyOverThreshold(prize, 100000000);
+			PrizeText.text = StringFormatHelper.FormatMoneyOverThreshold(_currentJackpot.Prize, 100000000);
 
 			int[] betSteps = GameManager.Instance.Slot.GetBetStepValues();
 			// The top rank has no upper bet, so it shows the bet where the rank below it ends;

@@ -101,10 +101,8 @@ namespace Assets.Scripts.Managers
 
 		private void OnBetChanged(int currentBet)
 		{
-			MachineData machine = GenericSingleton<MachinesManager>.Instance.CurrentMachine;
-			int creditValue = machine.CreditValue;
 			// Integer division, e.g. bet 500 at credit value 10 gives multiplier 50.
-			int creditMultiplier = currentBet / creditValue;
+			int creditMultiplier = currentBet / GenericSingleton<MachinesManager>.Instance.CurrentMachine.CreditValue;
 			CurrentJackpot = SetJackpotByCreditMultiplier(creditMultiplier);
 			JackpotBar.SwitchJackpot(CurrentJackpot);
 		}
@@ -137,9 +135,7 @@ namespace Assets.Scripts.Managers
 				chance /= reduceChance;
 			}
 
-			float temp = UnityEngine.Random.value;
-
-			if (temp <= chance)
+			if (UnityEngine.Random.value <= chance)
 			{
 				return true;
 			}
@@ -247,9 +243,7 @@ namespace Assets.Scripts.Managers
 
 		private int GetBetStepByMultipier(int multiplier)
 		{
-			MachineData machine = GenericSingleton<MachinesManager>.Instance.CurrentMachine;
-			var creditValue = machine.CreditValue;
-			var minBet = creditValue * multiplier;
+			var minBet = GenericSingleton<MachinesManager>.Instance.CurrentMachine.CreditValue * multiplier;
 			var betSteps = GameManager.Instance.Slot.GetBetStepValues();
 
 			for (int k = 0; k < betSteps.Length; k++)
