@@ -193,14 +193,14 @@ namespace Assets.Scripts.Managers
         public bool IsWildSymbol(string symbolName)
         {
             // An unknown symbol name is not wild.
-            SymbolData blankSymbol = CurrentMachine.SymbolsList.FirstOrDefault(symbol => symbol.Name.Equals(symbolName));
+            SymbolData matchingSymbol = CurrentMachine.SymbolsList.FirstOrDefault(symbol => symbol.Name.Equals(symbolName));
 
-            if (blankSymbol == null)
+            if (matchingSymbol == null)
             {
                 return false;
             }
 
-            return blankSymbol.IsWild;
+            return matchingSymbol.IsWild;
         }
 
         /// <summary>

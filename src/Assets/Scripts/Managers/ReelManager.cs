@@ -205,16 +205,15 @@ namespace Assets.Scripts.Managers
                     var anchoredPosition = Cells[i].rectTransform.anchoredPosition;
                     Vector2 newPosition = new Vector2(anchoredPosition.x, anchoredPosition.y);
 
-                    var rectangle = Cells[i].rectTransform.rect;
-                    var halfReelHeight = rectangle.height / 2;
-                    var reelHeight = Cells[i].rectTransform.rect.height;
+                    var halfCellHeight = Cells[i].rectTransform.rect.height / 2;
+                    var cellHeight = Cells[i].rectTransform.rect.height;
                     newPosition.y -= _reelSpeed;
 
                     // With 100-unit cells, a cell reaching -150 or lower jumps to maxHeight + 50
                     // and receives a new symbol.
-                    if (newPosition.y <= -reelHeight - halfReelHeight)
+                    if (newPosition.y <= -cellHeight - halfCellHeight)
                     {
-                        newPosition.y = maxHeight + halfReelHeight;
+                        newPosition.y = maxHeight + halfCellHeight;
                         OnRotationComplete(i);
                     }
 

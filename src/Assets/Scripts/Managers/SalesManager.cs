@@ -139,11 +139,11 @@ namespace Assets.Scripts.Managers
 
             foreach (SaleOfferData saleOffer in _data.OffersDataList)
             {
-                string temp = "Package id: " + saleOffer.PackageId;
-                temp += (Environment.NewLine + "Old price: " + saleOffer.OldPrice);
-                temp += (Environment.NewLine + "New price: " + saleOffer.NewPrice);
-                temp += (Environment.NewLine + "Coins: " + saleOffer.Coins);
-                message += temp + Environment.NewLine;
+                string offerText = "Package id: " + saleOffer.PackageId;
+                offerText += (Environment.NewLine + "Old price: " + saleOffer.OldPrice);
+                offerText += (Environment.NewLine + "New price: " + saleOffer.NewPrice);
+                offerText += (Environment.NewLine + "Coins: " + saleOffer.Coins);
+                message += offerText + Environment.NewLine;
             }
             return message;
         }

@@ -63,9 +63,7 @@ namespace Assets.Scripts.Managers
         {
             get
             {
-				UserDataManager userInfo = GenericSingleton<UserDataManager>.Instance;
-				var  bet = userInfo.CurrentBet;
-				return bet /
+				return GenericSingleton<UserDataManager>.Instance.CurrentBet /
                        GenericSingleton<MachinesManager>.Instance.CurrentMachine.WinningLinesCount;
             }
         }
@@ -310,11 +308,11 @@ namespace Assets.Scripts.Managers
             }
             else if (!_immediateStopAll)
             {
-                ImmediateStop();                
+                StopCurrentSpinningReel();                
             }
 		}
 
-        private void ImmediateStop()
+        private void StopCurrentSpinningReel()
         {            
 			Reels[_currentSpinningReel].StopSpinning();
         }
@@ -433,7 +431,7 @@ namespace Assets.Scripts.Managers
                     _currentCellOrderPos.Add(j, reel.Cells[j].rectTransform.anchoredPosition.y);
                 }
 
-                var sortedAscending = SortCellsDictionaryByValue();
+                var cellIndicesTopToBottom = SortCellsDictionaryByValue();
 
                 for (int j = 0; j < _calculatedResult.WinningLines.Count; j++)
                 {
@@ -443,7 +441,7 @@ namespace Assets.Scripts.Managers
                     // Row indices are offset by one into the top-to-bottom order. For example, y
                     // values {0:-100, 1:200, 2:0, 3:100} sort to [1,3,2,0], so row 0 maps to cell
                     // 3.
-                    var cell = reel.Cells[sortedAscending[index + 1]];
+                    var cell = reel.Cells[cellIndicesTopToBottom[index + 1]];
 
                     _winningLines[j].Add(cell);
                 }
@@ -461,27 +459,27 @@ namespace Assets.Scripts.Managers
             // Returns cell keys ordered by descending y. If two cells share a y value, each of
             // their keys is added once for every one of those equal values, which makes the list
             // longer than the cell count.
-            List<int> sortedAscending = new List<int>();
+            List<int> cellIndicesTopToBottom = new List<int>();
             List<float> valuesToSort = new List<float>();
-            foreach (var value in _currentCellOrderPos)
+            foreach (var cell in _currentCellOrderPos)
             {
-                valuesToSort.Add(value.Value);
+                valuesToSort.Add(cell.Value);
             }
             valuesToSort.Sort();
             valuesToSort.Reverse();
 
-            foreach (var someValue in valuesToSort)
+            foreach (var positionY in valuesToSort)
             {
-                foreach (var reel in _currentCellOrderPos)
+                foreach (var cell in _currentCellOrderPos)
                 {
-                    if (someValue.Equals(reel.Value))
+                    if (positionY.Equals(cell.Value))
                     {
-                        sortedAscending.Add(reel.Key);
+                        cellIndicesTopToBottom.Add(cell.Key);
                     }
                 }
             }
 
-            return sortedAscending;
+            return cellIndicesTopToBottom;
         }
 
         /// <summary>
@@ -582,12 +580,12 @@ namespace Assets.Scripts.Managers
             }
             else
             {
-                foreach (var winningLine in _winningLines[lineIndex])
+                foreach (var winningCell in _winningLines[lineIndex])
                 {
-                    if (_calculatedResult.WinningLines[lineIndex].SpecialAnySymbol.Equals(winningLine.sprite.name)
-                        || GenericSingleton<MachinesManager>.Instance.IsWildSymbol(winningLine.sprite.name))
+                    if (_calculatedResult.WinningLines[lineIndex].SpecialAnySymbol.Equals(winningCell.sprite.name)
+                        || GenericSingleton<MachinesManager>.Instance.IsWildSymbol(winningCell.sprite.name))
                     {
-                        winningLine.GetComponent<Animator>().Play(WinCellAnimationKey);
+                        winningCell.GetComponent<Animator>().Play(WinCellAnimationKey);
                     }
                 }
             }

@@ -67,11 +67,11 @@ namespace Assets.Scripts.Managers
             {
                 // The index prefix keeps the child objects distinct when two mappings use the same
                 // clip.
-                var obj = new GameObject(index++ + "_" + soundmapper.SoundClip.name);
-                var audioSource = obj.AddComponent<AudioSource>();
+                var soundObject = new GameObject(index++ + "_" + soundmapper.SoundClip.name);
+                var audioSource = soundObject.AddComponent<AudioSource>();
                 audioSource.playOnAwake = false;
                 audioSource.clip = soundmapper.SoundClip;
-                obj.transform.SetParent(transform);
+                soundObject.transform.SetParent(transform);
                 // A second mapping with the same Type throws here.
                 _soundsDictionary.Add(soundmapper.Type, audioSource);
             }

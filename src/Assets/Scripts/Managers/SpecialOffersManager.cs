@@ -149,8 +149,7 @@ namespace Assets.Scripts.Managers
 		{
 			GenericSingleton<AnalyticsManager>.Instance.PurchaseTriggerString = "PopupSpecialOffer";
 
-			var dialogPayload = new SpecialOfferDialogPayload(DialogPriority.Low);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new SpecialOfferDialogPayload(DialogPriority.Low));
 		}
 
 		/// <summary>

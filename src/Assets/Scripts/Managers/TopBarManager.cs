@@ -115,8 +115,7 @@ namespace Assets.Scripts.Managers
 			LogMessage.Log(String.Format("{0}: Bonus click", name), LogMessage.LogType.Info);
 			GameManager.Instance.Sound.PlaySound(SoundManager.SoundType.GenericClick);
 
-			var dialogPayload = new BonusRewardsOpenDialogPayload(DialogPriority.High);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new BonusRewardsOpenDialogPayload(DialogPriority.High));
         }
 
 		public void OnBuyPress()
@@ -127,8 +126,7 @@ namespace Assets.Scripts.Managers
 			// Set before the dialog opens so a purchase made there is attributed to this button.
 			GenericSingleton<AnalyticsManager>.Instance.PurchaseTriggerString = "ButtonBuy";
 
-			var dialogPayload = new PurchaseOpenDialogPayload(DialogPriority.High);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new PurchaseOpenDialogPayload(DialogPriority.High));
 		}
 
 		public void OnGetCreditsPress()
@@ -138,8 +136,7 @@ namespace Assets.Scripts.Managers
 
 			GenericSingleton<AnalyticsManager>.Instance.PurchaseTriggerString = "ButtonGetCredits";
 
-			var dialogPayload = new PurchaseOpenDialogPayload(DialogPriority.High);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new PurchaseOpenDialogPayload(DialogPriority.High));
 		}
 
 		public void OnSettingsPress()
@@ -147,8 +144,7 @@ namespace Assets.Scripts.Managers
 			LogMessage.Log(String.Format("{0}: Settings click", name), LogMessage.LogType.Info);
 			GameManager.Instance.Sound.PlaySound(SoundManager.SoundType.GenericClick);
 
-			var dialogPayload = new SettingsOpenDialogPayload(DialogPriority.Normal);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new SettingsOpenDialogPayload(DialogPriority.Normal));
 		}
 
 		public void OnGetSpecialOfferPress()
@@ -158,8 +154,7 @@ namespace Assets.Scripts.Managers
 
 			GenericSingleton<AnalyticsManager>.Instance.PurchaseTriggerString = "ButtonSpecialOffer";
 
-			var dialogPayload = new SpecialOfferDialogPayload(DialogPriority.High);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new SpecialOfferDialogPayload(DialogPriority.High));
 		}
 
 		public void OnGetSaleOfferPress()
@@ -169,8 +164,7 @@ namespace Assets.Scripts.Managers
 
 			GenericSingleton<AnalyticsManager>.Instance.PurchaseTriggerString = "ButtonSaleOffer";
 
-			var dialogPayload = new TripleOfferSaleDialogPayload(DialogPriority.High);
-			DialogManager.Instance.ShowNewDialog(dialogPayload);
+			DialogManager.Instance.ShowNewDialog(new TripleOfferSaleDialogPayload(DialogPriority.High));
 		}
 
 		public void UpdatePurchaseButtonState(PurchaseButtonState state)

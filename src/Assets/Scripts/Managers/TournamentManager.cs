@@ -215,9 +215,7 @@ namespace Assets.Scripts.Managers
 
         private Sprite[] LoadBotAvatars(string pathToSprite)
         {
-            var avatars = Resources.LoadAll<Sprite>(pathToSprite);
-            
-            return avatars;
+            return Resources.LoadAll<Sprite>(pathToSprite);
         }
 
         public void RestoreTournaments()
