@@ -91,8 +91,7 @@ namespace Assets.Scripts
 			{
 				var lastPayload = _unityBridge.GetLastPush();
 				var customFields = Json.Deserialize(lastPayload) as Dictionary<string, object>;
-				var url = customFields["apx_dpl"] as string;
-				return url;
+				return customFields["apx_dpl"] as string;
 			}
 			catch
 			{

@@ -35,26 +35,26 @@ namespace Assets.Scripts
             // of 1080*1080/1920 = 607.5.
             if (SizeOfCanvas.y > SizeOfCanvas.x)
             {
-                float xxx = (SizeOfCanvas.x / SizeOfCanvas.y) * SizeOfCanvas.x;
-                SizeOfCanvas = new Vector2(SizeOfCanvas.x, xxx);
+                float usableHeight = (SizeOfCanvas.x / SizeOfCanvas.y) * SizeOfCanvas.x;
+                SizeOfCanvas = new Vector2(SizeOfCanvas.x, usableHeight);
             }
 
             float posX = SizeOfCanvas.x * rectTransform.anchorMin.x + rectTransform.sizeDelta.x * (1 - rectTransform.pivot.x) + rectTransform.anchoredPosition.x;
             float posY = (SizeOfCanvas.y * rectTransform.anchorMin.y + rectTransform.sizeDelta.y * (1 - rectTransform.pivot.y) + rectTransform.anchoredPosition.y);
 
-            Vector2 remintDistanceTopRight = new Vector2(SizeOfCanvas.x - posX - PaddingFromRight,
+            Vector2 remainingDistanceTopRight = new Vector2(SizeOfCanvas.x - posX - PaddingFromRight,
                                                          SizeOfCanvas.y - posY - this.TopBar.sizeDelta.y);
 
             float newScale;
             // The smaller gap limits the growth. For example, a gap of 100 on a 500-wide element
             // gives scale 1.2. A negative gap shrinks the element below 1.
-            if (remintDistanceTopRight.x < remintDistanceTopRight.y)
+            if (remainingDistanceTopRight.x < remainingDistanceTopRight.y)
             {
-                newScale = 1f + (remintDistanceTopRight.x / rectTransform.sizeDelta.x);
+                newScale = 1f + (remainingDistanceTopRight.x / rectTransform.sizeDelta.x);
             }
             else
             {
-                newScale = 1f + (remintDistanceTopRight.y / rectTransform.sizeDelta.y);
+                newScale = 1f + (remainingDistanceTopRight.y / rectTransform.sizeDelta.y);
             }
 
             this.transform.localScale = new Vector3(newScale, newScale, this.transform.localScale.z);

@@ -42,15 +42,15 @@ namespace Assets.Scripts
             // topology.
             helper.AddUIVertexStream(verticies, triangles);
 
-            UIVertex vert2 = new UIVertex();
+            UIVertex vertex = new UIVertex();
 
             for (int i = 0; i < helper.currentVertCount; i++)
             {
-                helper.PopulateUIVertex(ref vert2, i);
-                vert2.position = CustomMesh.vertices[i];
-                vert2.color = color;
-                vert2.uv0 = CustomMesh.uv[i];
-                helper.SetUIVertex(vert2, i);
+                helper.PopulateUIVertex(ref vertex, i);
+                vertex.position = CustomMesh.vertices[i];
+                vertex.color = color;
+                vertex.uv0 = CustomMesh.uv[i];
+                helper.SetUIVertex(vertex, i);
             }
         }
     }

@@ -112,8 +112,8 @@ namespace Assets.Scripts
             {
                 LogMessage.Log("Loading default local game data...", LogMessage.LogType.Info);
                 //Load Default
-                TextAsset realDataGame = (TextAsset)Resources.Load("DataFiles/Game");
-                gameJsonData = realDataGame.text;
+                TextAsset defaultGameData = (TextAsset)Resources.Load("DataFiles/Game");
+                gameJsonData = defaultGameData.text;
             }
 
             // Fields absent from the JSON keep their protobuf defaults. Malformed JSON throws

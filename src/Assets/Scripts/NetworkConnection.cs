@@ -6,7 +6,7 @@ namespace Assets.Scripts
 {
     public static class NetworkConnection
     {
-        private static DateTime _myCurrentTime;
+        private static DateTime _lastServerTime;
 
         private static Stopwatch _stopwatch;
 
@@ -19,9 +19,9 @@ namespace Assets.Scripts
         {
             get
             {
-                if (_myCurrentTime != DateTime.MinValue && _stopwatch != null)
+                if (_lastServerTime != DateTime.MinValue && _stopwatch != null)
                 {
-                    return _myCurrentTime + _stopwatch.Elapsed;
+                    return _lastServerTime + _stopwatch.Elapsed;
                 }
                 return DateTime.MinValue;
             }
@@ -42,7 +42,7 @@ namespace Assets.Scripts
             // A fresh stopwatch is started for each new server time, so elapsed time always counts
             // from the latest anchor.
             _stopwatch = new Stopwatch();
-            _myCurrentTime = serverTime;
+            _lastServerTime = serverTime;
             _stopwatch.Start();
         }
     }

@@ -90,7 +90,7 @@ namespace Assets.Scripts
             foreach (WinCombinationData combination in machine.WinCombinationList)
             {
                 var paying = combination.PayingSymbolsList;
-                long amount = (long)combination.WinAmount * betPerLine;
+                long amount = combination.WinAmount * betPerLine;
                 if (paying.Any(symbol => IsSymbol(machine, symbol, s => s.IsScatter)) != scatter
                     || paying.Count > reels.Count || (best.IsWinLine && amount <= best.LineWinAmount))
                 {

@@ -104,15 +104,13 @@ namespace Assets.Scripts
             var randomSymbolIndex = UnityEngine.Random.Range(0, reelSymbols.Length);
             index = reelSymbols[randomSymbolIndex].NameIndexInPhysical;
 
-            var cell = new CellResult
+            return new CellResult
             {
                 SymbolName = reelSymbols[randomSymbolIndex].Name,
                 ResultInPhysical = index,
                 IsWild = reelSymbols[randomSymbolIndex].IsWild,
                 IsScatter = reelSymbols[randomSymbolIndex].IsScatter
             };
-
-            return cell;
         }
 
         private CellResult GetCellResultByName(VirtualSymbolData[] reelSymbols, string symbolName, out int index)
@@ -128,14 +126,13 @@ namespace Assets.Scripts
             }
 
             index = symbolData.NameIndexInPhysical;
-            var cell = new CellResult
+            return new CellResult
             {
                 SymbolName = symbolData.Name,
                 ResultInPhysical = index,
                 IsWild = symbolData.IsWild,
                 IsScatter = symbolData.IsScatter
             };
-            return cell;
         }
 
         private CellResult GetCellResultByName(SymbolData[] reelSymbols, string symbolName, out int index)
@@ -158,14 +155,13 @@ namespace Assets.Scripts
                 return null;
             }
 
-            var cell = new CellResult
+            return new CellResult
             {
                 SymbolName = symbolData.Name,
                 ResultInPhysical = index,
                 IsWild = symbolData.IsWild,
                 IsScatter = symbolData.IsScatter
             };
-            return cell;
         }
 
         private CellResult GetCellResultByPhysicalReel(int physicalReelIndex, int symbolIndex, int reelset)
@@ -177,8 +173,7 @@ namespace Assets.Scripts
             }
             else if (symbolIndex >= reel.SymbolsCount)
             {
-                var delta = symbolIndex - reel.SymbolsCount;
-                symbolIndex = delta;
+                symbolIndex = symbolIndex - reel.SymbolsCount;
                 if (symbolIndex < 0)
                 {
                     symbolIndex = reel.SymbolsCount + symbolIndex;
@@ -186,12 +181,11 @@ namespace Assets.Scripts
             }
 
             var symbolData = reel.SymbolsList[symbolIndex];
-            var cell = new CellResult
+            return new CellResult
             {
                 SymbolName = symbolData.Name,
                 ResultInPhysical = symbolIndex
             };
-            return cell;
         }
 
         private bool IsJackpotWin(int betStep)

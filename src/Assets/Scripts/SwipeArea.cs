@@ -61,7 +61,7 @@ namespace Assets.Scripts
 
         public void DetectSwipe()
         {
-            if (IsSwipeAreaInteractable())
+            if (IsSwipeAreaBlocked())
             {
                 _firstPressPos = new Vector2();
                 _secondPressPos = new Vector2();
@@ -278,17 +278,16 @@ namespace Assets.Scripts
             }
         }
 
-        private bool IsSwipeAreaInteractable()
+        private bool IsSwipeAreaBlocked()
         {
             try
             {
                 var adminSettingsManager = GameManager.Instance.AdminSettings;
 
-                var check = DialogManager.Instance.IsDisplayingDialog() ||
+                return DialogManager.Instance.IsDisplayingDialog() ||
                        (adminSettingsManager != null &&
                         adminSettingsManager.AdminPanel != null &&
                         adminSettingsManager.AdminPanel.activeSelf);
-                return check;
             }
             catch (Exception ex)
             {

@@ -81,7 +81,7 @@ namespace Assets.Scripts
                             min = x;
                     }
 
-                    var range = 1f/(max - min);
+                    var inverseRange = 1f/(max - min);
                     var vertex = new UIVertex();
 
                     for (var i = 0; i < helper.currentVertCount; i++)
@@ -89,7 +89,7 @@ namespace Assets.Scripts
                         helper.PopulateUIVertex(ref vertex, i);
                         vertex.color = Color32.Lerp(
                             // Offset the shadows gradient's lighter tone to match the vertical patch's shadow slant
-                            _startColor, _endColor, ((vertex.position.x - min)*range) - Offset);
+                            _startColor, _endColor, ((vertex.position.x - min)*inverseRange) - Offset);
                         helper.SetUIVertex(vertex, i);
                     }
                 }

@@ -20,7 +20,7 @@ namespace Assets.Scripts.Common.Dialogs
 
             // Keeps the resolve callback so that whoever holds the payload can complete
             // CompletionPromise. The reject callback is not kept.
-            this.CompletionPromise = new Promise<object>((action, action1) => this.PromiseResolver = action);
+            this.CompletionPromise = new Promise<object>((resolve, reject) => this.PromiseResolver = resolve);
         }
 
         public bool IsForceQueue { get; private set; }

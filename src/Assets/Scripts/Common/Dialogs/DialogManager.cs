@@ -84,9 +84,7 @@ namespace Assets.Scripts.Common.Dialogs
             dialogTransform.anchoredPosition = Vector2.zero;
             dialogTransform.localScale = Vector3.one;
 
-            DialogManager result = dialogManagerGameObject.AddComponent<DialogManager>();
-
-            return result;
+            return dialogManagerGameObject.AddComponent<DialogManager>();
         }
 
         /// <summary>
@@ -237,20 +235,17 @@ namespace Assets.Scripts.Common.Dialogs
             if (_highPriorityDialogQueue.Count > 0)
             {
                 // High
-                BaseOpenDialogPayload openDialogPayload = _highPriorityDialogQueue.Dequeue();
-                this.ShowNewDialog(openDialogPayload);
+                this.ShowNewDialog(_highPriorityDialogQueue.Dequeue());
             }
             else if (_normalPriorityDialogQueue.Count > 0)
             {
                 // Normal
-                BaseOpenDialogPayload openDialogPayload = _normalPriorityDialogQueue.Dequeue();
-                this.ShowNewDialog(openDialogPayload);
+                this.ShowNewDialog(_normalPriorityDialogQueue.Dequeue());
             }
             else if (_lowPriorityDialogQueue.Count > 0)
             {
                 // Low
-                BaseOpenDialogPayload openDialogPayload = _lowPriorityDialogQueue.Dequeue();
-                this.ShowNewDialog(openDialogPayload);
+                this.ShowNewDialog(_lowPriorityDialogQueue.Dequeue());
             }
         }
 
@@ -262,8 +257,7 @@ namespace Assets.Scripts.Common.Dialogs
         /// </summary>
         public void ShowNewDialog(BaseOpenDialogPayload openDialogPayload)
         {
-            bool possibleToDisplay = this.IsPossibleToDisplay();
-            if (!possibleToDisplay)
+            if (!this.IsPossibleToDisplay())
             {
                 Type openDialogEventType = openDialogPayload.GetType();
 
@@ -313,9 +307,7 @@ namespace Assets.Scripts.Common.Dialogs
                 // it.
                 _displayedDialogPayload = openDialogPayload;
 
-                string dialogName = this._displayedDialogPayload.DialogPrefabName;
-
-                GameObject nextDialog = this.InternalInstantiateDialog(dialogName);
+                GameObject nextDialog = this.InternalInstantiateDialog(this._displayedDialogPayload.DialogPrefabName);
                 if (nextDialog == null)
                 {
                     this.BackgroundDarkener.SetActive(false);
