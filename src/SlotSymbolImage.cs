@@ -17,15 +17,13 @@ public class SlotSymbolImage : Image
         // top-right, 3 bottom-right.
         base.OnPopulateMesh(toFill);
         var vertices = toFill.vertices.ToList();
-        bool isBottom;
-        var originY = base.rectTransform.localPosition.y;
-        isBottom = originY > 0;
+        bool isAboveCentre = base.rectTransform.localPosition.y > 0;
         // t rises from 0 at 30 units off centre to 1 at 130; e.g. y = 80 gives t = 0.5.
         var t = Mathf.Clamp01((Mathf.Abs(this.rectTransform.localPosition.y) - 30)/100);
         // Scale shrinks up to 5%: t = 0.5 gives 0.975.
         this.rectTransform.localScale = Vector3.one * (1 - 0.05f * t);
         var distortion = _distortionAmount * t;
-        if(isBottom){
+        if(isAboveCentre){
             // Above centre, pulls the top corners inward and down.
             movePoint(vertices, 1, new Vector2(distortion * 0.5f, -distortion));
             movePoint(vertices, 2, new Vector2(-distortion * 0.5f, -distortion));

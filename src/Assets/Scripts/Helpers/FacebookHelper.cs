@@ -115,8 +115,7 @@ namespace Assets.Scripts.Helpers
                 },
                     () =>
                     {
-                        BaseOpenDialogPayload paylod = new CommonMessageDialogPayload(DialogPriority.High, "Connection Error");
-                        DialogManager.Instance.ShowNewDialog(paylod);
+                        DialogManager.Instance.ShowNewDialog(new CommonMessageDialogPayload(DialogPriority.High, "Connection Error"));
                         // With no connection the callback gets null instead of a login result, so
                         // callers must accept null.
                         this._onFacebookLoginCompleteAction(null);
@@ -321,8 +320,7 @@ namespace Assets.Scripts.Helpers
             {
                 LogMessage.Log("FB login error response:\n" + result.Error, LogMessage.LogType.Error);
                 this.OnLoginFailed();
-                BaseOpenDialogPayload paylod = new CommonMessageDialogPayload(DialogPriority.High, "Could not connect to Facebook");
-                DialogManager.Instance.ShowNewDialog(paylod);
+                DialogManager.Instance.ShowNewDialog(new CommonMessageDialogPayload(DialogPriority.High, "Could not connect to Facebook"));
             }
             else if (!FB.IsLoggedIn)
             {

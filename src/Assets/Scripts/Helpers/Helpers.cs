@@ -37,9 +37,7 @@ namespace Assets.Scripts.Helpers
                 dateTime = new DateTime(0);
             }
 
-            var timeString = dateTime.ToString(TimeFormat, CultureInfo.InvariantCulture);
-
-            return timeString;
+            return dateTime.ToString(TimeFormat, CultureInfo.InvariantCulture);
         }
 
         public static string RandomString(int size)
@@ -69,8 +67,7 @@ namespace Assets.Scripts.Helpers
 
         public static DateTime GetCurrentTime()
         {
-            DateTime now = DateTime.Now;
-            return now;
+            return DateTime.Now;
         }
 
         /// <summary>
@@ -84,10 +81,7 @@ namespace Assets.Scripts.Helpers
                 throw new Exception("[Helpers.ConvertDateTime] Date string is null or empty");
             }
 
-            var format = CultureInfo.InvariantCulture;
-            var dateTime = DateTime.Parse(date, format);
-
-            return dateTime;
+            return DateTime.Parse(date, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace Assets.Scripts.Helpers
                     Points = 0,
                     Position = i + 1,
                     Wins = 0,
-                    SpinInterval = UnityEngine.Random.Range(0f, (float)tournamentData.TournamentLargestMinSpinInterval),
+                    SpinInterval = UnityEngine.Random.Range(0f, tournamentData.TournamentLargestMinSpinInterval),
                     Picture = facesSprites[currentSpriteIndex],
                     Machine = machine,
                     LastBetTime = Helpers.GetCurrentTime()

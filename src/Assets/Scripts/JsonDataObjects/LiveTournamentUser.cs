@@ -42,8 +42,7 @@ namespace Assets.Scripts.JsonDataObjects
             get
             {
                 double decimalPart = SpinInterval - Mathf.Floor((float) SpinInterval);
-                TimeSpan tmp = new TimeSpan(0, 0, 0, (int) SpinInterval, (int) (decimalPart*1000));
-                return tmp.TotalMilliseconds;
+                return new TimeSpan(0, 0, 0, (int) SpinInterval, (int) (decimalPart*1000)).TotalMilliseconds;
             }
         }
 

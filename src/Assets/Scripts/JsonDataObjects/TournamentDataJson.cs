@@ -66,9 +66,9 @@ namespace Assets.Scripts.JsonDataObjects
             builder.AppendLine("]");
 
             builder.Append("TournamentBotsBalance [");
-            foreach (int t in TournamentBotsBalance)
+            foreach (int balance in TournamentBotsBalance)
             {
-                builder.Append(t + ", ");
+                builder.Append(balance + ", ");
             }
             builder.AppendLine("]");
             return builder.ToString();

@@ -50,8 +50,7 @@ namespace Assets.Scripts.Network
                 var input = CodedInputStream.CreateInstance(result.bytes);
                 input.CheckLastTagWas(0);
 
-                IMessageLite message = builder.WeakMergeFrom(input).WeakBuildPartial();
-                return (TResponse) message;
+                return (TResponse) builder.WeakMergeFrom(input).WeakBuildPartial();
             });
         }
 

@@ -39,8 +39,7 @@ namespace Assets.Scripts.Network
             cmdParam.SetPlatform(Helpers.Helpers.GetPlatformForProto());
             cmdParam.SetClientVersion(GenericSingleton<GameProperties>.Instance.Settings.GameVersion);
 
-            Command cmd = cmdParam.Build();
-            return cmd;
+            return cmdParam.Build();
         }
     }
 }

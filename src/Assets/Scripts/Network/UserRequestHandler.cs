@@ -172,14 +172,14 @@ namespace Assets.Scripts.Network
                 {
                     msg.SetCmd(CreateProtoCommand(CommandType.UPDATE));
 
-                    DateTime temp = Helpers.Helpers.ConvertDateTime(UserDataManager.Instance.User.LastUpdateTime);
+                    DateTime updateTime = Helpers.Helpers.ConvertDateTime(UserDataManager.Instance.User.LastUpdateTime);
                     // Each bundled message advances the stored update time by one millisecond
                     // before the user is attached, so the messages carry distinct, increasing
                     // stamps. With server time T and three builders, they get T+1ms, T+2ms and
                     // T+3ms.
-                    temp += interval;
+                    updateTime += interval;
 
-                    UserDataManager.Instance.User.LastUpdateTime = Helpers.Helpers.ConvertDateTime(temp);
+                    UserDataManager.Instance.User.LastUpdateTime = Helpers.Helpers.ConvertDateTime(updateTime);
 
                     msg.SetUser(UserDataManager.Instance.User);
                     msg.SetIsReferredFromCampaign(GameProperties.Instance.IsFromDeepLink);
@@ -317,9 +317,7 @@ namespace Assets.Scripts.Network
             commandBuilder.SetSid(UserDataManager.Instance.User.Sid);
             commandBuilder.SetPlatform(Helpers.Helpers.GetPlatformForProto());
 
-            Command command = commandBuilder.Build();
-
-            return command;
+            return commandBuilder.Build();
         }
     }
 }

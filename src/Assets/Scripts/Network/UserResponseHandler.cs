@@ -138,10 +138,10 @@ namespace Assets.Scripts.Network
         /// </summary>
         public static IPromise<UserServerMessageResponse> HandleSyncResponseData(UserServerMessageResponse response)
         {
-            int syncNumber = response.User.SyncNumber;
-            int syncNumber2 = GenericSingleton<UserDataManager>.Instance.User.SyncNumber;
+            int serverSyncNumber = response.User.SyncNumber;
+            int localSyncNumber = GenericSingleton<UserDataManager>.Instance.User.SyncNumber;
             bool isDirty = GenericSingleton<UserDataManager>.Instance.IsDirty;
-            if (syncNumber <= syncNumber2)
+            if (serverSyncNumber <= localSyncNumber)
             {
                 if (isDirty)
                 {
@@ -164,8 +164,8 @@ namespace Assets.Scripts.Network
                     syncDialogPayload.CompletionPromise.Then(delegate(object o)
                     {
                         // The dialog completes with a bool, where true means take the server data.
-                        var flag = (bool) o;
-                        if (flag)
+                        var takeServerData = (bool) o;
+                        if (takeServerData)
                         {
                             LogMessage.Log("User chose to take server data, updating from server ...",
                                 LogMessage.LogType.Info);
@@ -212,17 +212,17 @@ namespace Assets.Scripts.Network
             NetworkConnection.SetServerTime(Helpers.Helpers.ConvertDateTime(response.Time));
             GenericSingleton<UserDataManager>.Instance.User.LastUpdateTime = response.Time;
             GenericSingleton<SyncManager>.Instance.IsSyncPending = false;
-            bool flag = true;
+            bool allSucceeded = true;
             // The batch counts as failed if any single reply failed. An empty list leaves the flag
             // true, so it counts as success.
             foreach (UserServerMessageResponse userServerMessageResponse in response.ResponsesList)
             {
                 if (!userServerMessageResponse.Success)
                 {
-                    flag = false;
+                    allSucceeded = false;
                 }
             }
-            if (flag)
+            if (allSucceeded)
             {
                 GenericSingleton<UserDataManager>.Instance.Clean();
                 GenericSingleton<SyncManager>.Instance.ClearSync();

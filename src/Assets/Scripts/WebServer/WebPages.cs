@@ -46,7 +46,7 @@ namespace Assets.Scripts.WebServer
             // "Local User" reads stored data only when PlayerPrefs holds UserDataKey, and shows
             // "None" otherwise. GetBugReportPage also uses this snapshot as the game data section
             // of the report.
-            var dictionary = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                 { "User", Assets.Scripts.Infra.GenericSingleton<UserDataManager>.Instance.User.Build().ToString() },
                 { "Local User", !PlayerPrefs.HasKey(PlayerPrefsKeys.UserDataKey) ? "None" : Assets.Scripts.Infra.GenericSingleton<UserDataManager>.Instance.GetLocalUserData(PlayerPrefsKeys.UserDataKey).Build().ToString() },
@@ -58,8 +58,6 @@ namespace Assets.Scripts.WebServer
                 { "Tournament Info", GameManager.Instance.Tournament.DataToString() },
                 { "Jackpot Info", GameManager.Instance.Jackpot.CurrentJackpot.ToString() }
             };
-
-            return dictionary;
         }
 
         /// <summary>
@@ -68,16 +66,13 @@ namespace Assets.Scripts.WebServer
         /// <returns></returns>
         private Dictionary<string, string> GetDeviceInfo()
         {
-            var deviceName = SystemInfo.deviceName;
-            deviceName = SystemInfo.deviceModel;
+            var deviceName = SystemInfo.deviceModel;
 
-            var dictionary = new Dictionary<string, string> {
+            return new Dictionary<string, string> {
                 { "Device Name", deviceName },
                 { "Platform", Application.platform.ToString() },
                 { "Resolution", Screen.currentResolution.ToString() }
             };
-
-            return dictionary;
         }
 
         /// <summary>
@@ -90,14 +85,12 @@ namespace Assets.Scripts.WebServer
             // page is produced.
             var version = GameProperties.Instance.Settings.LatestCommitVersion.Substring(0, 7);
 
-            var dictionary = new Dictionary<string, string> {
+            return new Dictionary<string, string> {
                 { "App Version", GameProperties.Instance.Settings.GameVersion },
                 { "Commit number", version },
                 { "Unity Version", Application.unityVersion },
                 { "Current Time", Helpers.Helpers.GetCurrentTime().ToString() }
             };
-
-            return dictionary;
         }
 
         /// <summary>
@@ -107,14 +100,12 @@ namespace Assets.Scripts.WebServer
         private Dictionary<string, string> GetUserBasicInfo()
         {
             // Any non-guest user is labelled "FB".
-            var dictionary = new Dictionary<string, string> {
+            return new Dictionary<string, string> {
                 { "User Id", Assets.Scripts.Infra.GenericSingleton<UserDataManager>.Instance.User.Uid },
                 { "Type", !Assets.Scripts.Infra.GenericSingleton<UserDataManager>.Instance.IsGuest ? "FB" : "GUEST" },
                 { "IsFTD", Assets.Scripts.Infra.GenericSingleton<UserDataManager>.Instance.IsFTD().ToString() },
                 { "Last Update Time", Helpers.Helpers.ConvertDateTime (Assets.Scripts.Infra.GenericSingleton<UserDataManager>.Instance.User.LastUpdateTime).ToString() }
             };
-
-            return dictionary;
         }
 
         /// <summary>
@@ -123,12 +114,10 @@ namespace Assets.Scripts.WebServer
         /// <returns></returns>
         private Dictionary<string, string> GetServerInfo()
         {
-            var dictionary = new Dictionary<string, string> {
+            return new Dictionary<string, string> {
                 { "Address", Network.BaseRequestHandler.ServerAddress },
                 { "Server Time", NetworkConnection.CurrentServerTime.ToString() }
             };
-
-            return dictionary;
         }
 
         /// <summary>
@@ -139,8 +128,6 @@ namespace Assets.Scripts.WebServer
         private object[] ConvertToDataObjects(Dictionary<string, string> dataDictionary)
         {
             var dataObjects = new object[dataDictionary.Count];
-
-            dataObjects = new object[dataDictionary.Count];
             var i = 0;
             
             foreach (var pair in dataDictionary)
@@ -223,11 +210,10 @@ namespace Assets.Scripts.WebServer
 	    public string GetHeader()
 	    {
 	        var header = Template.Parse(Header.text);
-	        var currentPage = header.Render(Hash.FromAnonymousObject(new
+	        return header.Render(Hash.FromAnonymousObject(new
 	        {
                 Header = "Header"
 	        }));
-	        return currentPage;
 	    }
         /// <summary>
         /// Returns SideBar HTML
@@ -239,7 +225,7 @@ namespace Assets.Scripts.WebServer
 	        // The base URL uses the device's network address and a fixed port "8080". Every
 	        // sidebar link is built from it by appending the page path.
 	        var baseUrl = String.Format("http://{0}:{1}/", UnityEngine.Network.player.ipAddress, "8080");
-	        var currentPage = sideBar.Render(Hash.FromAnonymousObject(new
+	        return sideBar.Render(Hash.FromAnonymousObject(new
 	        {
 	            BaseUrl = baseUrl,
 	            WebHandlers = new[]
@@ -271,7 +257,6 @@ namespace Assets.Scripts.WebServer
 	                }
 	            }
 	        }));
-	        return currentPage;
 	    }
         /// <summary>
         /// Returns Main HTML
@@ -281,7 +266,7 @@ namespace Assets.Scripts.WebServer
 	    {
 	        var main = Template.Parse(Main.text);
 
-	        var currentPage = main.Render(
+	        return main.Render(
                 Hash.FromAnonymousObject(new
 	            {
 	                DeviceData = ConvertToDataObjects(GetDeviceInfo()),
@@ -289,7 +274,6 @@ namespace Assets.Scripts.WebServer
 	                UserData = ConvertToDataObjects(GetUserBasicInfo()),
 	                ServerData = ConvertToDataObjects(GetServerInfo())
 	            }));
-	        return currentPage;
 	    }
         /// <summary>
         /// Returns SceneView HTML
@@ -309,12 +293,11 @@ namespace Assets.Scripts.WebServer
                 if (go.hideFlags == HideFlags.None && go.transform.parent == null)
                     Traverse(go);
                 
-	        var currentPage = sceneView.Render(
+	        return sceneView.Render(
 	            Hash.FromAnonymousObject(new
 	            {
                     GameObjects = _sceneViewHtml
 	            }));
-	        return currentPage;
 	    }
         /// <summary>
         /// Returns Console HTML
@@ -376,7 +359,7 @@ namespace Assets.Scripts.WebServer
                 };
             }
 
-	        var currentPage = consolePage.Render(
+	        return consolePage.Render(
 	            Hash.FromAnonymousObject(new
 	            {
 	                ConsoleLogs = consoleLogObjects,
@@ -384,7 +367,6 @@ namespace Assets.Scripts.WebServer
                     NumOfWarnings = numOfWarnings,
                     NumOfErrors = numOfErrors
 	            }));
-            return currentPage;
 	    }
         /// <summary>
         /// Return Analytics HTML
@@ -427,14 +409,13 @@ namespace Assets.Scripts.WebServer
                 };
             }
 
-            var currentPage = analyticsPage.Render(
+            return analyticsPage.Render(
                 Hash.FromAnonymousObject(new
                 {
                     Events = ConvertDataToLegalString(GenericSingleton<AnalyticsManager>.Instance.DataToString(null)),
                     AnalyticsEvents = analyticsEventObjects,
                     EventCount = eventCount
                 }));
-            return currentPage;
         }
 
         /// <summary>
@@ -445,12 +426,11 @@ namespace Assets.Scripts.WebServer
 	    {
             var gameDataPage = Template.Parse(GameData.text);
 
-	        var data = gameDataPage.Render(
+	        return gameDataPage.Render(
 	            Hash.FromAnonymousObject(new
 	            {
                     GameData = ConvertToDataObjects(GetGameDataSnapshot())
 	            }));
-	        return data;
 	    }
 
         /// <summary>
@@ -500,14 +480,12 @@ namespace Assets.Scripts.WebServer
 
             }
 
-            var bugReportPage = bugReport.Render(Hash.FromAnonymousObject(new
+            return bugReport.Render(Hash.FromAnonymousObject(new
             {
                 Screenshot = Convert.ToBase64String(imageBytes),
                 ConsoleLogs = ConvertDataToLegalString(consoleLogString),
                 GameData = ConvertDataToLegalString(dataString)
             }));
-
-            return bugReportPage;
         }
     }
 }
